@@ -1,0 +1,31 @@
+using System;
+
+#if WINDOWS || XBOX
+internal static class Launcher
+{
+    public static int ExitCode = -2;
+    public static bool IsInitialized = false;
+    public static bool IsCancelled = false;
+    public static bool IsMuted = false;
+    public static bool IsLoaded = false;
+
+    /// <summary>
+    /// The main entry point for the application.
+    /// </summary>
+    static void Main(string[] args)
+    {
+        try
+        {
+            using (MainGame game = new MainGame())
+            {
+                game.GetPlatformDependants();
+                game.Run();
+            }
+        }
+        catch (Exception e)
+        {
+            using (WrappedTextGame game = new WrappedTextGame(e.Message + "\n" + e.StackTrace)) game.Run(); // WrappedTextGame is used to report any fatal errors to user in the form of a message
+        }
+    }
+}
+#endif

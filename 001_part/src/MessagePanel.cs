@@ -1,0 +1,32 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+sealed class MessagePanel : ErrorState
+{
+	public MessagePanel(string caption) : base(caption, string.Empty, null)
+	{
+		if (US == null)
+			LoadContent();
+
+
+		Size = US.MeasureString(caption) + (Vector2.One * 60);
+		Size.Y += 100;
+
+		m_rArea = new Rectangle(30, 30, (int)Size.X, (int)Size.Y + 0);
+	}
+
+
+	readonly Rectangle m_rArea;
+
+	readonly Vector2 Size;
+
+	protected override Vector2 BackgroundSize()
+	{
+		return Size;
+	}
+
+	protected override Rectangle GetBounds()
+	{
+		return m_rArea;
+	}
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Parameterless, void callback delegate.
+/// </summary>
+public delegate void Callback();
