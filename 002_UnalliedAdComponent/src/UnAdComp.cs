@@ -81,7 +81,7 @@ namespace UnalliedAdComponent {
             ShortOptions.CutOffOverflow = true;
             LongOptions.CutOffOverflow = true;
             LongOptions.Scale = 0.9f;
-            Input.Update();
+            Input.UpdateStates();
         }
 
         public void ApplyColors() {
@@ -108,17 +108,15 @@ namespace UnalliedAdComponent {
                 blockFirstInput = true;
             }
             else {
-                Input.Update();
+                Input.UpdateStates();
                 if (blockFirstInput) {
                     blockFirstInput = false;
                     return;
                 }
-                PlayerIndex player;
-
-                bool inputEnter = Input.IsMenuSelect(ControllingPlayer, out player);
-                bool inputEscape = Input.IsMenuCancel(ControllingPlayer, out player);
-                bool inputUp = Input.IsMenuUp(ControllingPlayer);
-                bool inputDown = Input.IsMenuDown(ControllingPlayer);
+                bool inputEnter = ControllingPlayer.HasValue ? Input.IsSelectPressed(ControllingPlayer.Value) : Input.IsSelectPressed();
+                bool inputEscape = ControllingPlayer.HasValue ? Input.IsBackPressed(ControllingPlayer.Value) : Input.IsBackPressed();
+                bool inputUp = Input.IsUpPressed();
+                bool inputDown = Input.IsDownPressed();
 
                 // Cycle state
                 if (inputEscape) {
@@ -299,21 +297,5 @@ namespace UnalliedAdComponent {
             UnAd ad = Ads[SelectedIndex];
             Spb.Draw(ad.GetScreen(SsIx), new Rectangle(0, 0, ScreenSize.X, ScreenSize.Y), Color.White);
         }
-    }
-
-    public enum DisplayState {
-        Closed,
-        /// <summary>
-        /// Main screen.
-        /// </summary>
-        Main,
-        /// <summary>
-        /// Title, box art, long description and screenshots.
-        /// </summary>
-        Detail,
-        /// <summary>
-        /// Screenshots presented sequentially.
-        /// </summary>
-        Screenshots,
     }
 }
