@@ -19,9 +19,9 @@ sealed class LevelMenu : MenuScreen
 	{
 		foreach (MenuItem item in Items)
 		{
-			if (item != DefaultItem || MainGame.IsTrialMode())
+			if (item != DefaultItem || MainGame.IsTrial())
 			{
-				MenuItems().Add(item);
+				GetEntries().Add(item);
 			}
 		}
 	}
@@ -31,73 +31,70 @@ sealed class LevelMenu : MenuScreen
 		DefaultItem = new MenuItem(
 			StringLookup.Get(-245420323),
 			String.Concat(StringLookup.Get(-245420350), MainGame.Instance.Labels.Length, StringLookup.Get(-245420453), QuestionScreen.Questions.Count, StringLookup.Get(-245420458)),
-			ItemFont, 0.8f
+			EntryFont, 0.8f
 		);
 
-		CloseItem = new MenuItem(StringLookup.Get(-245420040), StringLookup.Get(-245420053), ItemFont, 0.8f);
+		CloseItem = new MenuItem(StringLookup.Get(-245420040), StringLookup.Get(-245420053), EntryFont, 0.8f);
 
 		Items = new MenuItem[]
 		{
 			DefaultItem,
-			new MenuItem(StringLookup.Get(-245421832), StringLookup.Get(-245421836), ItemFont, 0.8f),
-			new MenuItem(StringLookup.Get(-245421625), StringLookup.Get(-245421592), ItemFont, 0.8f),
-			new MenuItem(StringLookup.Get(-245421349), StringLookup.Get(-245421355), ItemFont, 0.8f),
-			new MenuItem(StringLookup.Get(-245421568), StringLookup.Get(-245421508), ItemFont, 0.8f),
-			new MenuItem(StringLookup.Get(-245417078), StringLookup.Get(-245421296), ItemFont, 0.8f),
-			new MenuItem(StringLookup.Get(-245422808), StringLookup.Get(-245427099), ItemFont, 0.8f),
-			new MenuItem(StringLookup.Get(-245426855), StringLookup.Get(-245426871), ItemFont, 0.8f),
-			new MenuItem(StringLookup.Get(-245423790), StringLookup.Get(-245426515), ItemFont, 0.75f),
-			new MenuItem(StringLookup.Get(-245426247), StringLookup.Get(-245426261), ItemFont, 0.8f),
+			new MenuItem(StringLookup.Get(-245421832), StringLookup.Get(-245421836), EntryFont, 0.8f),
+			new MenuItem(StringLookup.Get(-245421625), StringLookup.Get(-245421592), EntryFont, 0.8f),
+			new MenuItem(StringLookup.Get(-245421349), StringLookup.Get(-245421355), EntryFont, 0.8f),
+			new MenuItem(StringLookup.Get(-245421568), StringLookup.Get(-245421508), EntryFont, 0.8f),
+			new MenuItem(StringLookup.Get(-245417078), StringLookup.Get(-245421296), EntryFont, 0.8f),
+			new MenuItem(StringLookup.Get(-245422808), StringLookup.Get(-245427099), EntryFont, 0.8f),
+			new MenuItem(StringLookup.Get(-245426855), StringLookup.Get(-245426871), EntryFont, 0.8f),
+			new MenuItem(StringLookup.Get(-245423790), StringLookup.Get(-245426515), EntryFont, 0.75f),
+			new MenuItem(StringLookup.Get(-245426247), StringLookup.Get(-245426261), EntryFont, 0.8f),
 			CloseItem,
-			new MenuItem(StringLookup.Get(-245427993), StringLookup.Get(-245428078), ItemFont, 1.2f)
+			new MenuItem(StringLookup.Get(-245427993), StringLookup.Get(-245428078), EntryFont, 1.2f)
 		};
 	}
 
-	public override Rectangle Bounds
+	public override Rectangle Bounds()
 	{
-		get
-		{
-			Rectangle bounds = base.Bounds;
-			bounds.X -= 30;
-			bounds.Y -= 46;
-			bounds.Width += 100;
-			return bounds;
-		}
+		Rectangle bounds = base.Bounds();
+		bounds.X -= 30;
+		bounds.Y -= 46;
+		bounds.Width += 100;
+		return bounds;
 	}
 
-	public override Vector2 TitleOffset
+	public override Vector2 GetEntriesPosition()
 	{
-		get { return base.TitleOffset + new Vector2(-60f, -91.5f); }
+		return base.GetEntriesPosition() + new Vector2(-60f, -91.5f);
 	}
 
-	public override Vector2 ItemOffset
+	public override Vector2 GetTitlePosition()
 	{
-		get { return base.ItemOffset + new Vector2(0f, -86f); }
+		return base.GetTitlePosition() + new Vector2(0f, -86f);
 	}
 
 
 	#region Handle Input
 
-	public override void Update(InputState input)
+	public override void HandleInput(InputState input)
 	{
 		if (ScreenState() == GameState.Active)
 		{
-			base.Update(input);
+			base.HandleInput(input);
 		}
 	}
 
 	public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
 	{
-		if (!MainGame.IsTrialMode() && MenuItems().Contains(DefaultItem))
+		if (!MainGame.IsTrial() && GetEntries().Contains(DefaultItem))
 		{
-			MenuItems().Remove(DefaultItem);
+			GetEntries().Remove(DefaultItem);
 		}
 		base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 	}
 
 	protected override void OnSelectEntry(int index)
 	{
-		if (MenuItems()[index].Label() == StringLookup.Get(-245427993))
+		if (GetEntries()[index].GetText() == StringLookup.Get(-245427993))
 		{
 			ExitScreen();
 			base.OnSelectEntry(index);
@@ -177,15 +174,15 @@ sealed class Notice : GameScreen
 		cancelled -= handler;
 	}
 
-	public override void Load()
+	public override void LoadContent()
 	{
-		ContentManager content = ScreenManager().Game.Content;
+		ContentManager content = GetDrawableMenu().Game.Content;
 		gradientTexture = content.Load<Texture2D>(StringLookup.Get(-245428157));
 	}
 
-	public override void Update(InputState input)
+	public override void HandleInput(InputState input)
 	{
-		if (input.IsMenuSelect())
+		if (input.IsSelectPressed())
 		{
 			if (confirmed != null)
 			{
@@ -193,7 +190,7 @@ sealed class Notice : GameScreen
 			}
 			ExitScreen();
 		}
-		else if (input.IsMenuCancel())
+		else if (input.IsCancelPressed())
 		{
 			if (cancelled != null)
 			{
@@ -205,11 +202,11 @@ sealed class Notice : GameScreen
 
 	public override void Draw(GameTime gameTime)
 	{
-		SpriteBatch spriteBatch = ScreenManager().GetSpriteBatch();
-		SpriteFont font = ScreenManager().GetFont();
+		SpriteBatch spriteBatch = GetDrawableMenu().GetSpriteBatch();
+		SpriteFont font = GetDrawableMenu().GetFont();
 
-		ScreenManager().FadeBackBufferToBlack(TransitionAlpha() * 2 / 3);
-		Viewport viewport = ScreenManager().GraphicsDevice.Viewport;
+		GetDrawableMenu().DrawFadeOverlay(GetTransitionAlpha() * 2 / 3);
+		Viewport viewport = GetDrawableMenu().GraphicsDevice.Viewport;
 		var viewportSize = new Vector2(viewport.Width, viewport.Height);
 
 		Vector2 textSize = font.MeasureString(message);
@@ -222,7 +219,7 @@ sealed class Notice : GameScreen
 			(int)textSize.Y + 32
 		);
 
-		Color fadeColor = new Color(255, 255, 255, (int)TransitionAlpha());
+		Color fadeColor = new Color(255, 255, 255, (int)GetTransitionAlpha());
 
 		// Draw the background rectangle.
 		spriteBatch.Begin();

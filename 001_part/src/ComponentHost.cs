@@ -76,7 +76,7 @@ public sealed class ComponentHost : DrawableGameComponent
 
     public override void Update(GameTime gameTime)
     {
-        input.Clear();
+        input.UpdateStates();
         TempList.Clear();
 
         foreach (GameScreen x in MenuOptions)
@@ -94,14 +94,14 @@ public sealed class ComponentHost : DrawableGameComponent
 
             CurrentItem.Update(gameTime, activePlayer, stopUpdate);
 
-            if (CurrentItem.GetOpenStatus() == GameState.TransitionOn || CurrentItem.GetOpenStatus() == GameState.Active)
+            if (CurrentItem.ScreenState() == GameState.TransitionOn || CurrentItem.ScreenState() == GameState.Active)
             {
                 if (!activePlayer)
                 {
                     CurrentItem.HandleInput(input);
                     activePlayer = true;
                 }
-                if (!CurrentItem.IsTransparent())
+                if (!CurrentItem.IsPopup())
                     stopUpdate = true;
             }
         }
@@ -120,7 +120,7 @@ public sealed class ComponentHost : DrawableGameComponent
     {
         foreach (GameScreen x in MenuOptions)
         {
-            if (x.GetOpenStatus() != GameState.Hidden)
+            if (x.ScreenState() != GameState.Hidden)
             {
                 x.Draw(gameTime);
             }
@@ -153,7 +153,7 @@ public sealed class ComponentHost : DrawableGameComponent
     {
         Viewport view = GraphicsDevice.Viewport;
         spriteBatch.Begin();
-        spriteBatch.Draw(this.blackBG, new Rectangle(0, 0, view.Width, view.Height), new Color(0, 0, 0, (byte)opacity));
+        spriteBatch.Draw(this.blackBG, new Rectangle(0, 0, view.Width, view.Height), new Color(0, 0, 0, opacity));
         spriteBatch.End();
     }
 }

@@ -137,14 +137,14 @@ public sealed partial class CountdownScreen : GameScreen
         //
         SetScore(0);
 
-        cq(TimeSpan.FromMilliseconds(600f)); cr(TimeSpan.FromMilliseconds(160f));
-        cq(true);
+        SetTransitionOnTime(TimeSpan.FromMilliseconds(600f)); SetTransitionOffTime(TimeSpan.FromMilliseconds(160f));
+        SetIsPopup(true);
 
         TargetScore = CalculateScore(TargetScore, count, size);
 
         if (MediaPlayer.GameHasControl)
         {
-            MediaPlayer.Play(MainGame.Instance.Songs[StringLookup.wg(-245416277)]);
+            MediaPlayer.Play(MainGame.Instance.Songs[StringLookup.Get(-245416277)]);
             MediaPlayer.IsRepeating = false;
             MainGame.Instance.MusicStarted = true;
         }
@@ -154,19 +154,19 @@ public sealed partial class CountdownScreen : GameScreen
     {
         if (markerTexture == null)
         {
-            markerTexture = MainGame.Instance.Content.Load<Texture2D>(StringLookup.wg(-245425317));
+            markerTexture = MainGame.Instance.Content.Load<Texture2D>(StringLookup.Get(-245425317));
         }
         if (targetTexture == null)
         {
-            targetTexture = MainGame.Instance.Content.Load<Texture2D>(StringLookup.wg(-245425322));
+            targetTexture = MainGame.Instance.Content.Load<Texture2D>(StringLookup.Get(-245425322));
         }
         if (countdownFont == null)
         {
-            countdownFont = MainGame.Instance.Content.Load<SpriteFont>(StringLookup.wg(-245425286));
+            countdownFont = MainGame.Instance.Content.Load<SpriteFont>(StringLookup.Get(-245425286));
         }
         if (scoreFont == null)
         {
-            scoreFont = MainGame.Instance.Content.Load<SpriteFont>(StringLookup.wg(-245417722));
+            scoreFont = MainGame.Instance.Content.Load<SpriteFont>(StringLookup.Get(-245417722));
         }
         if (pixelTexture == null)
         {
@@ -213,7 +213,7 @@ public sealed partial class CountdownScreen : GameScreen
         base.HandleInput(input);
     }
 
-    protected override void UnloadContent()
+    public override void UnloadContent()
     {
         try
         {
@@ -222,7 +222,7 @@ public sealed partial class CountdownScreen : GameScreen
         catch { }
     }
 
-    public override void UpdateScreen(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+    public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
     {
         //
         // Countdown
@@ -234,7 +234,7 @@ public sealed partial class CountdownScreen : GameScreen
 
         if (winTimer <= TimeSpan.Zero)
         {
-            ct();
+            ExitScreen();
         }
         if (winTimer < WinDuration)
         {
@@ -287,22 +287,22 @@ public sealed partial class CountdownScreen : GameScreen
         {
             lastCountdownSecond = countdown.Seconds;
 
-            MainGame.Instance.SoundEffects[StringLookup.wg(-245416260)].Play(0.8f, -0.2f + 0.3f * (3 - lastCountdownSecond), 0);
+            MainGame.Instance.SoundEffects[StringLookup.Get(-245416260)].Play(0.8f, -0.2f + 0.3f * (3 - lastCountdownSecond), 0);
 
-            Haptics.tr(MainGame.Instance.ActivePlayer);
+            Haptics.Pulse(MainGame.Instance.ActivePlayer);
         }
 
-        base.UpdateScreen(gameTime, otherScreenHasFocus, coveredByOtherScreen);
+        base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
     }
 
-    public override void DrawScreen(GameTime gameTime)
+    public override void Draw(GameTime gameTime)
     {
-        Color fade = Color.White * (1f - wr());
+        Color fade = Color.White * (1f - GetTransitionPosition());
 
-        MainGame.Instance.xo().Draw(pixelTexture, new Rectangle(0, 0, MainGame.Instance.xs(), MainGame.Instance.mg()), fade * 0.7f);
-        MainGame.Instance.xo().Draw
+        MainGame.Instance.GetSpriteBatch().Draw(pixelTexture, new Rectangle(0, 0, MainGame.Instance.GetWidth(), MainGame.Instance.GetHeight()), fade * 0.7f);
+        MainGame.Instance.GetSpriteBatch().Draw
         (
-            MainGame.Instance.Background, new Rectangle(0, 0, MainGame.Instance.xs(), MainGame.Instance.mg()),
+            MainGame.Instance.Background, new Rectangle(0, 0, MainGame.Instance.GetWidth(), MainGame.Instance.GetHeight()),
             Color.White * 0.5f
         );
 
@@ -324,12 +324,12 @@ public sealed partial class CountdownScreen : GameScreen
         for (i = 0; i < trail.Length; i += 2)
         {
             color = fade;
-            if (i != trailIndex) { color = Color.White * ((1f - wr()) * 0.25f); }
-            MainGame.Instance.xo().Draw(markerTexture, trail[i], null, color, !this.IsReady() ?
+            if (i != trailIndex) { color = Color.White * ((1f - GetTransitionPosition()) * 0.25f); }
+            MainGame.Instance.GetSpriteBatch().Draw(markerTexture, trail[i], null, color, !this.IsReady() ?
                 (0) : (+0.07853982f *
                (Math.Abs(gameTime.TotalGameTime.Milliseconds - 500) / 500f)), CountdownScreen.LeftOrigin, 1f, SpriteEffects.None, 0);
 
-            MainGame.Instance.xo().Draw(markerTexture, trail[i + 1], null, color, !this.IsReady() ? (0)
+            MainGame.Instance.GetSpriteBatch().Draw(markerTexture, trail[i + 1], null, color, !this.IsReady() ? (0)
                 : (-0.07853982f *
               (Math.Abs(gameTime.TotalGameTime.Milliseconds - 500) / 500f)), CountdownScreen.RightOrigin, 1f, SpriteEffects.FlipHorizontally, 0);
         }
@@ -337,7 +337,7 @@ public sealed partial class CountdownScreen : GameScreen
         //
         // Target outline
         //
-        Vector2 center = MainGame.Instance.xt();
+        Vector2 center = MainGame.Instance.GetCenter();
         Rectangle target = new Rectangle
         (
             (int)(center.X - targetRadius - 03), (int)(center.Y - targetRadius - 03),
@@ -346,27 +346,27 @@ public sealed partial class CountdownScreen : GameScreen
         if (this.IsReady() ||
             ((this.GetScore() < TargetScore) && gameTime.TotalGameTime.Milliseconds % 500 > 250))
         {
-            MainGame.Instance.xo().Draw(targetTexture, target, fade);
+            MainGame.Instance.GetSpriteBatch().Draw(targetTexture, target, fade);
         }
 
         // 
         // Score Text
         // 
-        String text = StringLookup.wg(-245425301) + String.Format(StringLookup.wg(-245425312), this.GetScore());
+        String text = StringLookup.Get(-245425301) + String.Format(StringLookup.Get(-245425312), this.GetScore());
         Vector2 width = CountdownScreen.scoreFont.MeasureString(text);
         if (this.IsReady() || this.countdown > TimeSpan.Zero ||
             this.GetScore() >= TargetScore || gameTime.TotalGameTime.Milliseconds % 500 > 250)
         {
-            MainGame.Instance.xo().DrawString(CountdownScreen.scoreFont,
-                text, MainGame.Instance.xt() +
+            MainGame.Instance.GetSpriteBatch().DrawString(CountdownScreen.scoreFont,
+                text, MainGame.Instance.GetCenter() +
                Vector2.UnitY * (targetRadius + 60) +
                Vector2.One * 03, Color.Lerp(fade,
-                Color.Black * 0.3f, 1f - wr()),
+                Color.Black * 0.3f, 1f - GetTransitionPosition()),
              0, width / 2f, 1f + Math.Abs((float)gameTime.TotalGameTime.TotalSeconds % 1f - 0.5f) / 2f,
               SpriteEffects.None, 0
             );
-            MainGame.Instance.xo().DrawString(CountdownScreen.scoreFont,
-                text, MainGame.Instance.xt() + Vector2.UnitY *
+            MainGame.Instance.GetSpriteBatch().DrawString(CountdownScreen.scoreFont,
+                text, MainGame.Instance.GetCenter() + Vector2.UnitY *
                (targetRadius + 60f), ((IsReady() || this.countdown > TimeSpan.Zero) ? (MainGame.Instance.AlertColor) :
                 (Color.Black)), 0, width / 2f, 1f + Math.Abs((float)gameTime.TotalGameTime.TotalSeconds % 1f - 0.5f) / 2f,
               SpriteEffects.None, 0);
@@ -380,19 +380,19 @@ public sealed partial class CountdownScreen : GameScreen
             Int32 seconds = countdown.Seconds + 1; float scale = countdown.Milliseconds / 1000f;
 
             Vector2 size = countdownFont.MeasureString(seconds.ToString());
-            MainGame.Instance.xo().DrawString
+            MainGame.Instance.GetSpriteBatch().DrawString
             (
-                countdownFont, seconds.ToString(), MainGame.Instance.xt(),
+                countdownFont, seconds.ToString(), MainGame.Instance.GetCenter(),
                 MainGame.Instance.BackgroundColor, 0, size / 2f, 8f * scale, SpriteEffects.None, 0
             );
         }
 
-        base.DrawScreen(gameTime);
+        base.Draw(gameTime);
     }
 
     private bool IsOnTarget(Racer racer)
     {
-        Vector2 center = MainGame.Instance.xt();
+        Vector2 center = MainGame.Instance.GetCenter();
         return (racer.Position - center).Length() <= targetRadius;
     }
 
@@ -421,11 +421,11 @@ public sealed partial class CountdownScreen : GameScreen
 
             if (sh() == false)
             {
-                Position = MainGame.Instance.xt() * 1.5f;
+                Position = MainGame.Instance.GetCenter() * 1.5f;
             }
             else
             {
-                Position = MainGame.Instance.xt() * 0.5f;
+                Position = MainGame.Instance.GetCenter() * 0.5f;
             }
         }
     }

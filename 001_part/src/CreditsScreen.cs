@@ -3,9 +3,9 @@
 /// ErrorState constructor.
 /// </summary>
 public sealed class CreditsScreen : ErrorState {
-    public static readonly string Title = StringLookup.DecodeString(-245418802);
-    public static readonly string Message = StringLookup.DecodeString(-245418768);
+    public static readonly string Title = StringLookup.Get(-245418802);
+    public static readonly string Message = StringLookup.Get(-245418768);
 
-    public CreditsScreen() : base(Title, Message, StringLookup.DecodeString(-245418786)) {
+    public CreditsScreen() : base(Title, Message, StringLookup.Get(-245418786)) {
     }
 }

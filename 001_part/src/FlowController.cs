@@ -22,7 +22,7 @@ sealed class FlowController : RoundScreen
 				bool startBookIt = false;
 				if(ActiveChild == null)
 					startBookIt = true;
-				else if(ActiveChild.GetState() == GameState.Finished)
+				else if(ActiveChild.ScreenState() == GameState.TransitionOff)
 				{
 					if(ActiveChild.GetType() == typeof(MessagePanel))
 						SetStep(RoundStep.PickQuestion);
@@ -33,19 +33,19 @@ sealed class FlowController : RoundScreen
 				if(!startBookIt)
 					break;
 				
-				string headerText = RoundIndex < TotalRounds - 1 ? StringLookup.RawStringInject(-245424193) + (RoundIndex + 1) : StringLookup.RawStringInject(-245424242);
+				string headerText = RoundIndex < TotalRounds - 1 ? StringLookup.Get(-245424193) + (RoundIndex + 1) : StringLookup.Get(-245424242);
 				ActiveChild = new MessagePanel(headerText);
-				GetHost().AddComponent(ActiveChild);
+				GetDrawableMenu().AddComponent(ActiveChild);
 				
 				break;
 			}
 			case RoundStep.PickQuestion:
 			{
-				if(ActiveChild.GetState() != GameState.Finished)
+				if(ActiveChild.ScreenState() != GameState.TransitionOff)
 					break;
 				int groupid = -1;
-				if(MainGame.ScoreUploadingDisabled())
-					throw new Exception(StringLookup.RawStringInject(-245424213));
+				if(MainGame.IsTrial())
+					throw new Exception(StringLookup.Get(-245424213));
 				
 				if(RoundData.Count > 20)
 				{
@@ -59,12 +59,12 @@ sealed class FlowController : RoundScreen
 				if(RoundData.Count < 1)
 					RoundData = new Dictionary<int, string[]>(QuestionScreen.GetVisibleQuestions());
 				
-				GetHost().AddComponent(ActiveChild = new QuestionScreen(groupid, -1));
+				GetDrawableMenu().AddComponent(ActiveChild = new QuestionScreen(groupid, -1));
 				SetStep(RoundStep.ShowQuestion);
 				
 				try
 				{
-					MainGame.Instance.GetPresenceTracker().QueueJoinMessages(RoundIndex % 2 == 1, QuestionScreen.GetVisibleQuestions()[groupid][0].StartsWith(StringLookup.RawStringInject(-245422341)));
+					MainGame.Instance.GetTracker().QueueJoinMessages(RoundIndex % 2 == 1, QuestionScreen.GetVisibleQuestions()[groupid][0].StartsWith(StringLookup.Get(-245422341)));
 				}
 				catch
 				{
@@ -73,7 +73,7 @@ sealed class FlowController : RoundScreen
 				break;
 			}
 			case RoundStep.ShowQuestion:
-				if(ActiveChild.GetState() != GameState.Finished)
+				if(ActiveChild.ScreenState() != GameState.TransitionOff)
 					break;
 				if(RoundIndex >= TotalRounds - 1)
 				{
@@ -85,14 +85,14 @@ sealed class FlowController : RoundScreen
 				RoundIndex++;
 				break;
 			case RoundStep.Finished:
-				if(ActiveChild.GetState() != GameState.Finished || ActiveChild.GetProgress() <= 0.6f)
+				if(ActiveChild.ScreenState() != GameState.TransitionOff || ActiveChild.GetTransitionPosition() <= 0.6f)
 					break;
 				if(ActiveChild.GetType() == typeof(QuestionScreen))
 				{
-					GetHost().AddComponent(ActiveChild = new ErrorState(StringLookup.RawStringInject(-245424269), StringLookup.RawStringInject(-245424283) + TotalRounds + StringLookup.RawStringInject(-245424329), StringLookup.RawStringInject(-245422389)));
+					GetDrawableMenu().AddComponent(ActiveChild = new ErrorState(StringLookup.Get(-245424269), StringLookup.Get(-245424283) + TotalRounds + StringLookup.Get(-245424329), StringLookup.Get(-245422389)));
 					break;
 				}
-				Exit();
+				ExitScreen();
 				break;
 		}
 	}

@@ -67,16 +67,16 @@ sealed partial class GameplayScreen : GameScreen
 
 		SetScore(0);
 
-		FadeIntoDuration = TimeSpan.FromMilliseconds(600);
-		FadeOutDuration = TimeSpan.FromMilliseconds(160);
+		SetTransitionOnTime(TimeSpan.FromMilliseconds(600));
+		SetTransitionOffTime(TimeSpan.FromMilliseconds(160));
 
-		IsGameplay = true;
+		SetIsPopup(true);
 
 		TargetScore = CountdownScreen.CalculateScore(TargetScore, goal, bet);
 
 		if (MediaPlayer.GameHasControl)
 		{
-			MediaPlayer.Play(MainGame.Instance.Songs["Victory"]);
+			MediaPlayer.Play(MainGame.Instance.Songs[StringLookup.Get(-245416277)]);
 			MediaPlayer.IsRepeating = false;
 			MainGame.Instance.MusicStarted = true;
 		}
@@ -104,7 +104,7 @@ sealed partial class GameplayScreen : GameScreen
 		return m_tsCorking <= TimeSpan.Zero && m_tsPropagation == PropagationWave;
 	}
 
-	protected override void OnUnload()
+	public override void UnloadContent()
 	{
 		try
 		{
@@ -207,8 +207,8 @@ sealed partial class GameplayScreen : GameScreen
 				}
 			}
 
-			if (m_Rackets[0].Good && m_Rackets[0].Position.X >= MainGame.Instance.ScreenWidth - JudgeLineArrows.Width
-				&& m_Rackets[1].Good && m_Rackets[1].Position.X >= MainGame.Instance.ScreenWidth - JudgeLineArrows.Width)
+			if (m_Rackets[0].Good && m_Rackets[0].Position.X >= MainGame.Instance.GetWidth() - JudgeLineArrows.Width
+				&& m_Rackets[1].Good && m_Rackets[1].Position.X >= MainGame.Instance.GetWidth() - JudgeLineArrows.Width)
 			{
 				m_tsPropagation -= gameTime.ElapsedGameTime;
 			}
@@ -235,12 +235,12 @@ sealed partial class GameplayScreen : GameScreen
 		base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 	}
 
-	public override void Draw3(GameTime gameTime)
+	public override void Draw(GameTime gameTime)
 	{
-		Color desaturate = Color.White * (1f - Transitioning);
+		Color desaturate = Color.White * (1f - GetTransitionPosition());
 
-		MainGame.Instance.SpriteBatch.Draw(Line,
-			new Rectangle(0, 0, MainGame.Instance.ScreenWidth, MainGame.Instance.ScreenHeight), desaturate * 0.7f);
+		MainGame.Instance.GetSpriteBatch().Draw(Line,
+			new Rectangle(0, 0, MainGame.Instance.GetWidth(), MainGame.Instance.GetHeight()), desaturate * 0.7f);
 
 		m_tsDrawDelay -= gameTime.ElapsedGameTime;
 		if (m_tsDrawDelay <= TimeSpan.Zero)
@@ -257,8 +257,8 @@ sealed partial class GameplayScreen : GameScreen
 		{
 			if (m_v2States[i] != Vector2.Zero)
 			{
-				DrawBox(m_v2States[i].X - 38, m_v2States[i].Y - 38, m_v2States[i].X + 38, m_v2States[i].Y + 38, 8, LineColor * (1f - Transitioning));
-				DrawBox(m_v2States[i].X + 38, m_v2States[i].Y - 38, m_v2States[i].X - 38, m_v2States[i].Y + 38, 8, LineColor * (1f - Transitioning));
+				DrawBox(m_v2States[i].X - 38, m_v2States[i].Y - 38, m_v2States[i].X + 38, m_v2States[i].Y + 38, 8, LineColor * (1f - GetTransitionPosition()));
+				DrawBox(m_v2States[i].X + 38, m_v2States[i].Y - 38, m_v2States[i].X - 38, m_v2States[i].Y + 38, 8, LineColor * (1f - GetTransitionPosition()));
 			}
 		}
 
@@ -276,16 +276,16 @@ sealed partial class GameplayScreen : GameScreen
 			if (i != m_iLastTrail)
 				c *= 0.15f;
 
-			MainGame.Instance.SpriteBatch.Draw(RallyTex, m_v2Trail[i], null, c * (current == 0 ? 1.0f : 0.3f),
+			MainGame.Instance.GetSpriteBatch().Draw(RallyTex, m_v2Trail[i], null, c * (current == 0 ? 1.0f : 0.3f),
 				!IsPlaying() || current == 1 ? 0 : shake, RallyCenter, 0.9f, SpriteEffects.FlipHorizontally, 0);
 
-			MainGame.Instance.SpriteBatch.Draw(RallyTex, m_v2Trail[i + 1], null, c * (current == 1 ? 1.0f : 0.3f),
+			MainGame.Instance.GetSpriteBatch().Draw(RallyTex, m_v2Trail[i + 1], null, c * (current == 1 ? 1.0f : 0.3f),
 				!IsPlaying() || current == 0 ? 0 : -shake, RallyCenter, 0.9f, SpriteEffects.None, 0);
 		}
 
 		if (IsPlaying())
 		{
-			MainGame.Instance.SpriteBatch.Draw(RallyTex, m_Rackets[current].Position, null, desaturate * 0.4f, shake, RallyCenter, 0.9f + (tick * 3.25f), current == 0 ? SpriteEffects.FlipHorizontally : SpriteEffects.None, 0);
+			MainGame.Instance.GetSpriteBatch().Draw(RallyTex, m_Rackets[current].Position, null, desaturate * 0.4f, shake, RallyCenter, 0.9f + (tick * 3.25f), current == 0 ? SpriteEffects.FlipHorizontally : SpriteEffects.None, 0);
 		}
 
 		float dif = (m_Rackets[0].Position - m_Rackets[1].Position).Length();
@@ -301,11 +301,11 @@ sealed partial class GameplayScreen : GameScreen
 
 		if (IsPlaying() || m_tsCorking > TimeSpan.Zero || GetScore() >= TargetScore || gameTime.TotalGameTime.Milliseconds % 500 > 250)
 		{
-			MainGame.Instance.SpriteBatch.DrawString(MediumText, textmess,
-				MainGame.Instance.ScreenCenter + Vector2.UnitY * 110 + Vector2.One * 3, Color.Lerp(desaturate, Color.Black * 0.3f, 1 - Transitioning), 0, textsize / 2, 1 + Math.Abs(((float)gameTime.TotalGameTime.TotalSeconds % 1) - 0.5f) / 2, SpriteEffects.None, 0);
+			MainGame.Instance.GetSpriteBatch().DrawString(MediumText, textmess,
+				MainGame.Instance.GetCenter() + Vector2.UnitY * 110 + Vector2.One * 3, Color.Lerp(desaturate, Color.Black * 0.3f, 1 - GetTransitionPosition()), 0, textsize / 2, 1 + Math.Abs(((float)gameTime.TotalGameTime.TotalSeconds % 1) - 0.5f) / 2, SpriteEffects.None, 0);
 
-			MainGame.Instance.SpriteBatch.DrawString(MediumText, textmess,
-				MainGame.Instance.ScreenCenter + Vector2.UnitY * 110,
+			MainGame.Instance.GetSpriteBatch().DrawString(MediumText, textmess,
+				MainGame.Instance.GetCenter() + Vector2.UnitY * 110,
 				IsPlaying() || m_tsCorking > TimeSpan.Zero ? MainGame.Instance.AlertColor : Color.Black,
 				0, textsize / 2, 1 + Math.Abs(((float)gameTime.TotalGameTime.TotalSeconds % 1) - 0.5f) / 2, SpriteEffects.None, 0);
 		}
@@ -316,11 +316,11 @@ sealed partial class GameplayScreen : GameScreen
 			float textscale = m_tsCorking.Milliseconds / 1000.0f;
 			Vector2 textsize2 = BigText.MeasureString(texttick.ToString());
 
-			MainGame.Instance.SpriteBatch.DrawString(BigText, texttick.ToString(), MainGame.Instance.ScreenCenter,
+			MainGame.Instance.GetSpriteBatch().DrawString(BigText, texttick.ToString(), MainGame.Instance.GetCenter(),
 				MainGame.Instance.BackgroundColor, 0, textsize2 / 2, 8 * textscale, SpriteEffects.None, 0);
 		}
 
-		base.Draw3(gameTime);
+		base.Draw(gameTime);
 	}
 
 	private void DrawBox(float left, float top, float right, float bottom, float thickness, Color color)
@@ -329,7 +329,7 @@ sealed partial class GameplayScreen : GameScreen
 		Vector2 test = new Vector2(right - left, bottom - top);
 		float length = test.Length();
 
-		MainGame.Instance.SpriteBatch.Draw(Line,
+		MainGame.Instance.GetSpriteBatch().Draw(Line,
 			new Vector2(left + right, top + bottom) / 2.0f, null, color,
 			angle, Vector2.One / 2, new Vector2(length, thickness), SpriteEffects.None, 0);
 	}
@@ -338,8 +338,8 @@ sealed partial class GameplayScreen : GameScreen
 	{
 		int judgeOffset = m_Rackets[0].Thickness();
 
-		int displayWidth = MainGame.Instance.ScreenWidth;
-		int displayHeight = MainGame.Instance.ScreenHeight;
+		int displayWidth = MainGame.Instance.GetWidth();
+		int displayHeight = MainGame.Instance.GetHeight();
 
 		Rectangle display = new Rectangle(0, displayHeight / 2 - judgeOffset, displayWidth, judgeOffset * 2);
 
@@ -349,13 +349,13 @@ sealed partial class GameplayScreen : GameScreen
 
 		Rectangle matchline = new Rectangle(0, JudgeLineArrows.Height / 2 - judgeOffset, JudgeLineArrows.Width, judgeOffset * 2);
 
-		MainGame.Instance.SpriteBatch.Draw(Line, new Rectangle(0, display.Y - 1, displayWidth, 1), Color.Black * (1f - Transitioning));
+		MainGame.Instance.GetSpriteBatch().Draw(Line, new Rectangle(0, display.Y - 1, displayWidth, 1), Color.Black * (1f - GetTransitionPosition()));
 
-		MainGame.Instance.SpriteBatch.Draw(Line, new Rectangle(0, display.Y + judgeOffset * 2, displayWidth, 1), Color.Black * (1f - Transitioning));
+		MainGame.Instance.GetSpriteBatch().Draw(Line, new Rectangle(0, display.Y + judgeOffset * 2, displayWidth, 1), Color.Black * (1f - GetTransitionPosition()));
 
-		MainGame.Instance.SpriteBatch.Draw(Line, display, JudgeLineColor * (1f - Transitioning));
+		MainGame.Instance.GetSpriteBatch().Draw(Line, display, JudgeLineColor * (1f - GetTransitionPosition()));
 
-		MainGame.Instance.SpriteBatch.Draw(JudgeLineArrows, drawpart, matchline, Color.White * (1f - Transitioning));
+		MainGame.Instance.GetSpriteBatch().Draw(JudgeLineArrows, drawpart, matchline, Color.White * (1f - GetTransitionPosition()));
 	}
 
 	sealed partial class Bat
@@ -377,7 +377,7 @@ sealed partial class GameplayScreen : GameScreen
 			IsLeft = left;
 			SetState(BatState.None);
 			Lane = lane;
-			Position = new Vector2(100, MainGame.Instance.ScreenHeight / 2 - 50);
+			Position = new Vector2(100, MainGame.Instance.GetHeight() / 2 - 50);
 			if (!IsLeft)
 				Position.Y += 100;
 		}

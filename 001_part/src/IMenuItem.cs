@@ -79,9 +79,9 @@ class IMenuItem {
         float scale = 1 + pulsate * 0.05f * selectionFade;
 
         // Alpha comes from the screen's ws(), so entries fade together with their screen.
-        color = new Color(color.R, color.G, color.B, (int)screen.ws());
+        color = new Color(color.R, color.G, color.B, (int)screen.GetTransitionAlpha());
 
-        ComponentHost host = screen.wu();
+        ComponentHost host = screen.GetDrawableMenu();
         Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch = host.GetSpriteBatch();
         Microsoft.Xna.Framework.Graphics.SpriteFont font = host.GetFont();
 
@@ -95,6 +95,6 @@ class IMenuItem {
     public virtual int GetHeight(RenderContext screen) {
         // RenderContext stacks entries by this value, so an entry's height is one line of the
         // host's font.
-        return screen.wu().GetFont().LineSpacing;
+        return screen.GetDrawableMenu().GetFont().LineSpacing;
     }
 }

@@ -18,7 +18,7 @@ internal static class Launcher
         {
             using (MainGame game = new MainGame())
             {
-                game.GetPlatformDependants();
+                game.GetTracker();
                 game.Run();
             }
         }

@@ -50,103 +50,103 @@ sealed class LeaderboardScreen : MenuScreen
         controller = pi;
         if (PlayerStats != null)
         {
-            PD = MainGame.Instance.Presence.Store;
+            PD = MainGame.Instance.GetTracker().Store;
 
-            gamesWorldTrophies = PD.GetTrophiesWorld(0);
+            gamesWorldTrophies = PD.GetItemCount(0);
 
             if (Gamer.IsSignedInToLive)
-                gamesPlayedTrophies = PD.GetTrophiesWorld(0, Gamer);
+                gamesPlayedTrophies = PD.GetItemCountForGamer(0, Gamer);
 
             FormSwitch();
         }
         else
         {
-            CloseMenu();
+            ExitScreen();
         }
     }
 
-    public override Vector2 DefaultScale()
+    public override Vector2 GetTitleScale()
     {
         return Vector2.One * 0.75f;
     }
 
-    public override Vector2 GamertagPosition
+    public override Vector2 GetEntriesPosition()
     {
-        get { return Position + menuleftDisplay; }
+        return Origin + menuleftDisplay;
     }
 
-    public override Vector2 HeaderPosition
+    public override Vector2 GetTitlePosition()
     {
-        get { return Position + menuleft; }
+        return Origin + menuleft;
     }
 
     public override void HandleInput(InputState input)
     {
-        if (PlayerStats == null || State != GameState.Active)
+        if (PlayerStats == null || ScreenState() != GameState.Active)
             return;
 
         int toAdd = 0;
-        if (input.Pressed(Buttons.LeftThumbstickUp, controller) || input.Pressed(Buttons.DPadUp, controller) || input.Pressed(Keys.Up))
+        if (input.IsButtonPressed(Buttons.LeftThumbstickUp, controller) || input.IsButtonPressed(Buttons.DPadUp, controller) || input.IsKeyPressed(Keys.Up))
             toAdd--;
-        if (input.Pressed(Buttons.LeftThumbstickDown, controller) || input.Pressed(Buttons.DPadDown, controller) || input.Pressed(Keys.Down, controller))
+        if (input.IsButtonPressed(Buttons.LeftThumbstickDown, controller) || input.IsButtonPressed(Buttons.DPadDown, controller) || input.IsKeyPressed(Keys.Down, controller))
             toAdd++;
 
         if (toAdd != 0)
             MainGame.Instance.SoundEffects[StringLookup.Get(-245418180)].Play(0.5f, 0, 0);
 
-        selectedIndex += toAdd;
+        SelectedIndex += toAdd;
 
-        if (selectedIndex < 0 || selectedIndex >= itemNames.Count)
+        if (SelectedIndex < 0 || SelectedIndex >= GetEntries().Count)
         {
-            HandleChange(false, Math.Sign(selectedIndex));
+            HandleChange(false, Math.Sign(SelectedIndex));
             return;
         }
 
-        if (input.Pressed(Buttons.X, controller) || input.Pressed(Keys.X, controller))
+        if (input.IsButtonPressed(Buttons.X, controller) || input.IsKeyPressed(Keys.X, controller))
         {
             MainGame.Instance.SoundEffects[StringLookup.Get(-245418180)].Play(0.5f, 0, 0);
             HandleChange(true, 0);
             return;
         }
 
-        if (input.Pressed(Buttons.LeftTrigger, controller) || input.Pressed(Buttons.LeftShoulder, controller) || input.Pressed(Keys.Left))
+        if (input.IsButtonPressed(Buttons.LeftTrigger, controller) || input.IsButtonPressed(Buttons.LeftShoulder, controller) || input.IsKeyPressed(Keys.Left))
         {
-            int index = selectedIndex; HandleChange(false, -1); // Left
-            selectedIndex = index;
+            int index = SelectedIndex; HandleChange(false, -1); // Left
+            SelectedIndex = index;
             return;
         }
 
-        if (input.Pressed(Buttons.RightTrigger, controller) || input.Pressed(Buttons.RightShoulder, controller) || input.Pressed(Keys.Right))
+        if (input.IsButtonPressed(Buttons.RightTrigger, controller) || input.IsButtonPressed(Buttons.RightShoulder, controller) || input.IsKeyPressed(Keys.Right))
         {
-            int index = selectedIndex; HandleChange(false, 1); // Right
-            selectedIndex = Math.Min(index, itemNames.Count - 1);
+            int index = SelectedIndex; HandleChange(false, 1); // Right
+            SelectedIndex = Math.Min(index, GetEntries().Count - 1);
             return;
         }
 
-        if (input.Pressed(Buttons.B, controller) || input.Pressed(Buttons.Back, controller) || input.Pressed(Keys.Escape, controller))
+        if (input.IsButtonPressed(Buttons.B, controller) || input.IsButtonPressed(Buttons.Back, controller) || input.IsKeyPressed(Keys.Escape, controller))
         {
-            HandleBack();
+            OnCancel();
             return;
         }
 
-        if (input.Pressed(Buttons.Y, controller) || input.Pressed(Keys.Y, controller))
+        if (input.IsButtonPressed(Buttons.Y, controller) || input.IsKeyPressed(Keys.Y, controller))
         {
             if (!Gamer.IsSignedInToLive) return;
             MainGame.Instance.SoundEffects[StringLookup.Get(-245418634)].Play(0.4f, 0, 0);
             display_ShowOncesOnly = !display_ShowOncesOnly;
             FormSwitch();
             HandleChange(false, 0);
-            selectedIndex = Math.Max(0, Math.Min(itemNames.Count - 1, selectedIndex));
+            SelectedIndex = Math.Max(0, Math.Min(GetEntries().Count - 1, SelectedIndex));
         }
     }
 
     public override void LoadContent()
     {
         if (sFont == null)
-            sFont = ScreenManager.Game.Content.Load<SpriteFont>(StringLookup.Get(-245419866));
+            sFont = GetDrawableMenu().Game.Content.Load<SpriteFont>(StringLookup.Get(-245419866));
 
         if (PlayerStats == null)
-            CloseMenu();
+            ExitScreen();
         else
             HandleChange(false, 0);
 
@@ -156,7 +156,7 @@ sealed class LeaderboardScreen : MenuScreen
     public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
     {
         if (PlayerStats == null)
-            CloseMenu();
+            ExitScreen();
         base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
     }
 
@@ -166,15 +166,15 @@ sealed class LeaderboardScreen : MenuScreen
         if (PlayerStats == null)
             return;
 
-        SpriteBatch spriteBatch = MainGame.Instance.SpriteBatch;
+        SpriteBatch spriteBatch = MainGame.Instance.GetSpriteBatch();
 
-        Vector2 displayCaptionsSpace = Position + menurightDisplay + Vector2.UnitY * 800 * TransitionOffset * TransitionOffset;
+        Vector2 displayCaptionsSpace = Origin + menurightDisplay + Vector2.UnitY * 800 * GetTransitionPosition() * GetTransitionPosition();
 
-        Vector2 displayValueSpace = Position + menurightDisplay + Vector2.UnitX * 300 + Vector2.UnitY * -800 * TransitionOffset * TransitionOffset;
+        Vector2 displayValueSpace = Origin + menurightDisplay + Vector2.UnitX * 300 + Vector2.UnitY * -800 * GetTransitionPosition() * GetTransitionPosition();
 
         float displceSpaceing = 25.2f;
         float captionsSize = 0.7f;
-        float alphaMultiplier = 1 - TransitionOffset;
+        float alphaMultiplier = 1 - GetTransitionPosition();
         for (int i = 0; i < 16; i++)
         {
             int temp = GetOwnMenu(i);
@@ -195,13 +195,13 @@ sealed class LeaderboardScreen : MenuScreen
 
         total = supdisp * alphaMultiplier * alphaMultiplier * alphaMultiplier;
 
-        spriteBatch.DrawString(sFont, string.Format("MY RECORD\n{0}'s trophies", Gamer.Gamertag), Position + new Vector2(menuleftDisplay.X + 2, 251), total, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
-        spriteBatch.DrawString(sFont, string.Format("CURRENT\n{0} trophies", display_ShowOncesOnly ? "all" : "today's"), Position + new Vector2(menurightDisplay.X + 2, 251), total, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
+        spriteBatch.DrawString(sFont, string.Format("MY RECORD\n{0}'s trophies", Gamer.Gamertag), Origin + new Vector2(menuleftDisplay.X + 2, 251), total, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
+        spriteBatch.DrawString(sFont, string.Format("CURRENT\n{0} trophies", display_ShowOncesOnly ? "all" : "today's"), Origin + new Vector2(menurightDisplay.X + 2, 251), total, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
 
         total = MainGame.Instance.AlertColor * alphaMultiplier;
 
-        spriteBatch.DrawString(sFont, string.Format("MY RECORD\n{0}'s trophies", Gamer.Gamertag), Position + new Vector2(menuleftDisplay.X, 250), total, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
-        spriteBatch.DrawString(sFont, string.Format("CURRENT\n{0} trophies", display_ShowOncesOnly ? "all" : "today's"), Position + new Vector2(menurightDisplay.X, 250), total, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
+        spriteBatch.DrawString(sFont, string.Format("MY RECORD\n{0}'s trophies", Gamer.Gamertag), Origin + new Vector2(menuleftDisplay.X, 250), total, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
+        spriteBatch.DrawString(sFont, string.Format("CURRENT\n{0} trophies", display_ShowOncesOnly ? "all" : "today's"), Origin + new Vector2(menurightDisplay.X, 250), total, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
     }
 
     private string GetKey(int i)
@@ -288,7 +288,7 @@ sealed class LeaderboardScreen : MenuScreen
 
     private void FormSwitch()
     {
-        SetTitle("Trophies " + (display_ShowOncesOnly ? "today" : "world"));
+        SetMenuTitle("Trophies " + (display_ShowOncesOnly ? "today" : "world"));
     }
 
     private void HandleChange(bool action, int direction)
@@ -297,13 +297,13 @@ sealed class LeaderboardScreen : MenuScreen
         if (action)
         {
             if (display_ShowOncesOnly)
-                display_PageOwn = PD.getTrophyWorld(0, top, Gamer);
+                display_PageOwn = PD.FindIndexForGamer(0, top, Gamer);
             else
-                display_PageWorld = PD.getTrophyWorld(0, top, Gamer.Gamertag);
+                display_PageWorld = PD.FindIndex(0, top, Gamer.Gamertag);
             for (int i = 0; i < top.Length; i++)
                 if (top[i] != null && top[i].GetGamertag() == Gamer.Gamertag) // if the player is in the top list
                 {
-                    selectedIndex = i; // then select his row
+                    SelectedIndex = i; // then select his row
                     break;
                 }
         }
@@ -313,41 +313,41 @@ sealed class LeaderboardScreen : MenuScreen
             if (display_ShowOncesOnly)
             {
                 display_PageOwn = Math.Min(Math.Max(0, display_PageOwn + direction), CountPagesOwn() - 1); // move page index
-                if (display_PageOwn == oldPage && itemNames.Count > 0 && direction != 0)
+                if (display_PageOwn == oldPage && GetEntries().Count > 0 && direction != 0)
                 {
-                    selectedIndex -= Math.Sign(direction);
+                    SelectedIndex -= Math.Sign(direction);
                     return;
                 }
-                PD.getTrophyWorld(0, display_PageOwn, top, Gamer);
+                PD.SetValuesForGamer(0, display_PageOwn, top, Gamer);
             }
             else
             {
                 display_PageWorld = Math.Min(Math.Max(0, display_PageWorld + direction), CountPagesWorld() - 1); // move page index
-                if (display_PageWorld == oldPage && itemNames.Count > 0 && direction != 0)
+                if (display_PageWorld == oldPage && GetEntries().Count > 0 && direction != 0)
                 {
-                    selectedIndex -= Math.Sign(direction);
+                    SelectedIndex -= Math.Sign(direction);
                     return;
                 }
-                PD.getTrophyWorld(0, display_PageWorld, top);
+                PD.SetValues(0, display_PageWorld, top);
             }
             if (direction > 0)
-                selectedIndex = 0;
+                SelectedIndex = 0;
             else if (direction < 0)
             {
-                selectedIndex = 8;
-                while (top[selectedIndex] == null)
-                    selectedIndex--;
+                SelectedIndex = 8;
+                while (top[SelectedIndex] == null)
+                    SelectedIndex--;
             }
         }
         // recreate menu items
-        itemNames.Clear();
+        GetEntries().Clear();
         StringBuilder sb = new StringBuilder();
         // add itmes
         for (int i = 0; i < 9 && top[i] != null; i++)
         {
             sb.Append(top[i].GetRank());
-            sb.Append(" created ").Append(top[i].GetTrophies()).Append(" trophies").Append(top[i].GetGamertag());
-            itemNames.Add(new MenuItem(sb.ToString(), string.Empty, sFont, 1.225f));
+            sb.Append(" created ").Append(top[i].GetTrophies()).Append(" trophies ").Append(top[i].GetGamertag());
+            GetEntries().Add(new MenuItem(sb.ToString(), string.Empty, sFont, 1.225f));
             sb.Length = 0;
         }
     }

@@ -10,33 +10,33 @@ sealed class LevelMenu2 : MenuScreen
     public LevelMenu2() : base(StringLookup.Get(-245424622))
     {
         foreach (int i in new int[] { 10, 20, 40, 50, 80, 100 })
-            base.GetMenuItems().Add(new MenuItem(i.ToString(), StringLookup.Get(-245424636) + i + StringLookup.Get(-245424593), Scaler, 1f));
+            base.GetEntries().Add(new MenuItem(i.ToString(), StringLookup.Get(-245424636) + i + StringLookup.Get(-245424593), MenuScreen.EntryFont, 1f));
 
         int ind = QuestionScreen.GetVisibleQuestions().Count;
-        base.GetMenuItems().Add(new MenuItem(StringLookup.Get(-245424163), StringLookup.Get(-245424181) + ind + StringLookup.Get(-245424230), Scaler, 1f));
+        base.GetEntries().Add(new MenuItem(StringLookup.Get(-245424163), StringLookup.Get(-245424181) + ind + StringLookup.Get(-245424230), MenuScreen.EntryFont, 1f));
     }
 
-    protected override void OnSelect(int index)
+    protected override void OnSelectEntry(int index)
     {
 
-        MenuItem msw = base.GetMenuItems()[index] as MenuItem;
+        MenuItem msw = base.GetEntries()[index] as MenuItem;
         int itemNum = -1;
-        if (msw.GetOption() == StringLookup.Get(-245424163))
+        if (msw.GetText() == StringLookup.Get(-245424163))
             itemNum = QuestionScreen.GetVisibleQuestions().Count;
         else
-            itemNum = int.Parse(msw.GetOption());
+            itemNum = int.Parse(msw.GetText());
 
         ExitScreen();
-        GetManager().AddScreen(new FlowController(itemNum));
+        GetDrawableMenu().AddComponent(new FlowController(itemNum));
 
-        base.OnSelect(index);
+        base.OnSelectEntry(index);
     }
 
     public override void HandleInput(InputState i)
     {
         int selIndex = -1;
         for (int j = 0; j < 4; ++j)
-            if (i.IsNewPress((PlayerIndex)j))
+            if (i.IsSelectPressed((PlayerIndex)j))
             {
                 selIndex = j;
                 break;
@@ -44,7 +44,7 @@ sealed class LevelMenu2 : MenuScreen
         if (selIndex >= 0)
         {
             MainGame.Instance.ActivePlayer = (PlayerIndex)selIndex;
-            MainGame.SaveSettings(true);
+            MainGame.SyncActiveGamer(true);
         }
 
         base.HandleInput(i);

@@ -26,27 +26,27 @@ sealed class LevelSelectScreen : MenuScreen
     public override void LoadContent()
     {
         if (sFont == null)
-            sFont = ScreenManager.Game.Content.Load<SpriteFont>(StringLookup.Get(-245419530));
+            sFont = GetDrawableMenu().Game.Content.Load<SpriteFont>(StringLookup.Get(-245419530));
 
         for (int i = 0; i < this.levelValues.Length; ++i)
-            this.itemNames.Add(new MenuItem(nameTypeOfModifier[i, 0], string.Format(nameTypeOfModifier[i, 1], this.levelValues[i]), sFont, 0.8f));
+            this.GetEntries().Add(new MenuItem(nameTypeOfModifier[i, 0], string.Format(nameTypeOfModifier[i, 1], this.levelValues[i]), sFont, 0.8f));
 
         base.LoadContent();
     }
 
-    protected override void HandleBack(int index)
+    protected override void OnSelectEntry(int index)
     {
-        base.HandleBack(index);
+        base.OnSelectEntry(index);
 
-        CloseMenu();
-        ScreenManager.AddScreen(new RoundScreen(this.level, this.levelValues[index], index, selected != 2, selected != 1));
+        ExitScreen();
+        GetDrawableMenu().AddComponent(new RoundScreen(this.level, this.levelValues[index], index, selected != 2, selected != 1));
     }
 
     public override void HandleInput(InputState input)
     {
         int controller = -1;
         for (int i = 0; i < 4; ++i)
-            if (input.Pressed((PlayerIndex)i))
+            if (input.IsSelectPressed((PlayerIndex)i))
             {
                 controller = i;
                 break;
@@ -55,12 +55,12 @@ sealed class LevelSelectScreen : MenuScreen
         if (controller >= 0)
         {
             MainGame.Instance.ActivePlayer = (PlayerIndex)controller;
-            MainGame.AsignProfile(true);
+            MainGame.SyncActiveGamer(true);
         }
 
         if (controller < 0)
         {
-            if (input.Pressed(Buttons.X) || input.Pressed(Keys.X))
+            if (input.IsButtonPressed(Buttons.X) || input.IsKeyPressed(Keys.X))
             {
                 selected = (selected + 1) % 3;
                 MainGame.Instance.SoundEffects[StringLookup.Get(-245418180)].Play(0.5f, 0, 0);
@@ -74,14 +74,14 @@ sealed class LevelSelectScreen : MenuScreen
     {
         base.Draw(gameTime);
 
-        Color color = new Color(50, 50, 50, (int)this.TransitionAlpha);
+        Color color = new Color(50, 50, 50, (int)this.GetTransitionAlpha());
 
         string description = "set to ON mode";
         if (selected > 0)
             description = "set to " + (selected == 1 ? "SILENT" : "FORCE") + " mode";
 
         Vector2 space = new Vector2(420, 540);
-        MainGame.Instance.SpriteBatch.DrawString(MenuScreen.menuFont, description, space, color);
-        MainGame.Instance.SpriteBatch.DrawString(MenuScreen.menuFont, "Shake phone for {0:R}.", space + Vector2.UnitY * 50, color, 0, Vector2.Zero, 0.8f, SpriteEffects.None, 0);
+        MainGame.Instance.GetSpriteBatch().DrawString(MenuScreen.EntryFont, description, space, color);
+        MainGame.Instance.GetSpriteBatch().DrawString(MenuScreen.EntryFont, "Shake phone for {0:R}.", space + Vector2.UnitY * 50, color, 0, Vector2.Zero, 0.8f, SpriteEffects.None, 0);
     }
 }

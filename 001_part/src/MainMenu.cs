@@ -13,22 +13,22 @@ sealed partial class MainMenu : MenuScreen
 	{
 		if (levelSelector != null)
 		{
-			if (wrap.ButtonPressed(Buttons.LeftThumbstickLeft) ||
-				wrap.ButtonPressed(Buttons.RightThumbstickLeft) ||
-				wrap.ButtonPressed(Buttons.DPadLeft) ||
-				wrap.KeyPressed(Keys.Left))
+			if (wrap.IsButtonPressed(Buttons.LeftThumbstickLeft) ||
+				wrap.IsButtonPressed(Buttons.RightThumbstickLeft) ||
+				wrap.IsButtonPressed(Buttons.DPadLeft) ||
+				wrap.IsKeyPressed(Keys.Left))
 			{
 				levelSelector.SelectedIndex--;
-				MainGame.Instance.SoundEffects["bubbly"].Play(0.5f, 0, 0);
+				MainGame.Instance.SoundEffects[StringLookup.Get(-245418180)].Play(0.5f, 0, 0);
 			}
 
-			if (wrap.ButtonPressed(Buttons.LeftThumbstickRight) ||
-				wrap.ButtonPressed(Buttons.RightThumbstickRight) ||
-				wrap.ButtonPressed(Buttons.DPadRight) ||
-				wrap.KeyPressed(Keys.Right))
+			if (wrap.IsButtonPressed(Buttons.LeftThumbstickRight) ||
+				wrap.IsButtonPressed(Buttons.RightThumbstickRight) ||
+				wrap.IsButtonPressed(Buttons.DPadRight) ||
+				wrap.IsKeyPressed(Keys.Right))
 			{
 				levelSelector.SelectedIndex++;
-				MainGame.Instance.SoundEffects["bubbly"].Play(0.5f, 0, 0);
+				MainGame.Instance.SoundEffects[StringLookup.Get(-245418180)].Play(0.5f, 0, 0);
 			}
 
 			if (levelSelector.SelectedIndex < 0)
@@ -41,7 +41,7 @@ sealed partial class MainMenu : MenuScreen
 		int newPlayer = -1;
 		for (int i = 0; i < 4; i++)
 		{
-			if (wrap.AnyButtonPressed((PlayerIndex)i))
+			if (wrap.IsSelectPressed((PlayerIndex)i))
 			{
 				newPlayer = i;
 				break;
@@ -53,9 +53,9 @@ sealed partial class MainMenu : MenuScreen
 		base.HandleInput(wrap);
 	}
 
-	protected override bool CanCancel
+	protected override bool ShouldPlayConfirmSound()
 	{
-		get { return false; }
+		return false;
 	}
 
 	public override void LoadContent()
@@ -63,15 +63,15 @@ sealed partial class MainMenu : MenuScreen
 		base.LoadContent();
 		if (levelSelector == null)
 			levelSelector = new SelectorItem(GetDrawableMenu().Game.Content.Load<SpriteFont>(StringLookup.Get(-245419530)), 0.9f);
-		GetMenuItems().Add(levelSelector);
+		GetEntries().Add(levelSelector);
 	}
 
-	protected override void OnItemSelected(int index)
+	protected override void OnSelectEntry(int index)
 	{
-		SelectorItem item = (SelectorItem)GetMenuItems()[index];
+		SelectorItem item = (SelectorItem)GetEntries()[index];
 		GetDrawableMenu().AddComponent(new LevelSelectScreen(item.SelectedIndex + 1));
 		ExitScreen();
-		base.OnItemSelected(index);
+		base.OnSelectEntry(index);
 	}
 
 	private sealed partial class SelectorItem : MenuItem

@@ -93,36 +93,36 @@ sealed class MainMenu2 : MenuScreen
     /// </summary>
     internal void BuildMenuItems()
     {
-        base.GetMenuItems().Clear();
+        base.GetEntries().Clear();
 
-        base.GetMenuItems().Add(new MenuItem(StringLookup.Get(-245420040), StringLookup.Get(-245427965), Scaler, 1.02f));
+        base.GetEntries().Add(new MenuItem(StringLookup.Get(-245420040), StringLookup.Get(-245427965), MenuScreen.EntryFont, 1.02f));
 
-        base.GetMenuItems().Add(new MenuItem(StringLookup.Get(-245427566), StringLookup.Get(-245427584) + GetMode().ToString().Replace('_', ' '), Scaler, 1.02f));
+        base.GetEntries().Add(new MenuItem(StringLookup.Get(-245427566), StringLookup.Get(-245427584) + GetMode().ToString().Replace('_', ' '), MenuScreen.EntryFont, 1.02f));
 
-        if (!MainGame.IsTrialMode())
+        if (!MainGame.IsTrial())
         {
             QuestionScreen.NeedsRebuild = true;
 
-            base.GetMenuItems().Add(new MenuItem(StringLookup.Get(-245427639), StringLookup.Get(-245427586) + QuestionScreen.GetVisibleQuestions().Count + StringLookup.Get(-245427711) + (QuestionScreen.Questions.Count - QuestionScreen.GetVisibleQuestions().Count) + StringLookup.Get(-245427663), Scaler, 1.02f));
+            base.GetEntries().Add(new MenuItem(StringLookup.Get(-245427639), StringLookup.Get(-245427586) + QuestionScreen.GetVisibleQuestions().Count + StringLookup.Get(-245427711) + (QuestionScreen.Questions.Count - QuestionScreen.GetVisibleQuestions().Count) + StringLookup.Get(-245427663), MenuScreen.EntryFont, 1.02f));
         }
         else
-            base.GetMenuItems().Add(new MenuItem(StringLookup.Get(-245427639), StringLookup.Get(-245427679), Scaler, 1.02f));
+            base.GetEntries().Add(new MenuItem(StringLookup.Get(-245427639), StringLookup.Get(-245427679), MenuScreen.EntryFont, 1.02f));
 
-        if (MainGame.IsTrialMode())
+        if (MainGame.IsTrial())
         {
-            base.GetMenuItems().Add(new MenuItem(StringLookup.Get(-245418802), StringLookup.Get(-245423250), Scaler, 0.95f));
+            base.GetEntries().Add(new MenuItem(StringLookup.Get(-245418802), StringLookup.Get(-245423250), MenuScreen.EntryFont, 0.95f));
         }
 
-        base.GetMenuItems().Add(new MenuItem(StringLookup.Get(-245427201), StringLookup.Get(-245427229), Scaler, 1.02f));
+        base.GetEntries().Add(new MenuItem(StringLookup.Get(-245427201), StringLookup.Get(-245427229), MenuScreen.EntryFont, 1.02f));
 
-        base.GetMenuItems().Add(new MenuItem(StringLookup.Get(-245427381), StringLookup.Get(-245427335), Scaler, 1.02f));
+        base.GetEntries().Add(new MenuItem(StringLookup.Get(-245427381), StringLookup.Get(-245427335), MenuScreen.EntryFont, 1.02f));
 
-        base.GetMenuItems().Add(new MenuItem(StringLookup.Get(-245424957), StringLookup.Get(-245424898), Scaler, 1.02f));
+        base.GetEntries().Add(new MenuItem(StringLookup.Get(-245424957), StringLookup.Get(-245424898), MenuScreen.EntryFont, 1.02f));
     }
 
-    protected override void ReloadSettingsIfChanged()
+    protected override void OnCancel()
     {
-        base.ReloadSettingsIfChanged();
+        base.OnCancel();
 
         if (initialMode != GetMode() || this.ForceSave)
         {
@@ -174,11 +174,11 @@ sealed class MainMenu2 : MenuScreen
     /// </summary>
     public override void HandleInput(InputState i)
     {
-        if (GetState() == GameState.Options)
+        if (ScreenState() == GameState.Active)
         {
             int selIndex = -1;
             for (int j = 0; j < 4; ++j)
-                if (i.IsNewPress((PlayerIndex)j))
+                if (i.IsSelectPressed((PlayerIndex)j))
                 {
                     selIndex = j;
                     break;
@@ -190,14 +190,14 @@ sealed class MainMenu2 : MenuScreen
         base.HandleInput(i);
     }
 
-    protected override void OnSelect(int index)
+    protected override void OnSelectEntry(int index)
     {
-        MenuItem msw = (MenuItem)base.GetMenuItems()[index];
-        if (msw.GetOption() == StringLookup.Get(-245427566))
+        MenuItem msw = (MenuItem)base.GetEntries()[index];
+        if (msw.GetText() == StringLookup.Get(-245427566))
         {
             MainGame.Instance.SoundEffects[StringLookup.Get(-245418180)].Play(0.5f, 0f, 0f);
             this.selectionEnabled = false;
-            base.OnSelect(index);
+            base.OnSelectEntry(index);
             this.selectionEnabled = true;
 
             SetMode((Difficulty)(((int)GetMode() + 1) % ModeCount));
@@ -213,33 +213,33 @@ sealed class MainMenu2 : MenuScreen
             catch { }
         }
         else
-            base.OnSelect(index);
+            base.OnSelectEntry(index);
 
-        if (msw.GetOption() == StringLookup.Get(-245427639))
+        if (msw.GetText() == StringLookup.Get(-245427639))
         {
-            if (MainGame.IsTrialMode())
-                base.GetManager().AddScreen(new ErrorState(StringLookup.Get(-245420566), StringLookup.Get(-245425078) + QuestionScreen.Questions.Count + StringLookup.Get(-245424676), StringLookup.Get(-245420602)));
+            if (MainGame.IsTrial())
+                base.GetDrawableMenu().AddComponent(new ErrorState(StringLookup.Get(-245420566), StringLookup.Get(-245425078) + QuestionScreen.Questions.Count + StringLookup.Get(-245424676), StringLookup.Get(-245420602)));
             else
-                base.GetManager().AddScreen(new ToggleMenu(this));
+                base.GetDrawableMenu().AddComponent(new ToggleMenu(this));
         }
-        else if (msw.GetOption() == StringLookup.Get(-245418802))
-            base.GetManager().AddScreen(new CreditsScreen());
+        else if (msw.GetText() == StringLookup.Get(-245418802))
+            base.GetDrawableMenu().AddComponent(new CreditsScreen());
 
         #region UnalliedAD
-        else if (msw.GetOption() == StringLookup.Get(-245427381))
+        else if (msw.GetText() == StringLookup.Get(-245427381))
         {
             UnAd[] unAds = new UnAd[5];
-            ContentManager content = base.GetManager().Game.Content;
+            ContentManager content = base.GetDrawableMenu().Game.Content;
 
-            unAds[0] = new UnAd(content, UnAd.Ads[0][0], @"http://www.adserver.example/uV/cardask/unmo.aspx?a=" + UnAd.Ads[0][1], UnAd.Ads[0][2], UnAd.Ads[0][3]);
-            (unAds[1] = new UnAd(content, UnAd.Ads[5][0], @"http://www.adserver.example/uV/cardask/unmo.aspx?a=" + UnAd.Ads[5][1], UnAd.Ads[5][2], UnAd.Ads[5][3])).BoxAspect = .925f;
-            unAds[2] = new UnAd(content, UnAd.Ads[1][0], @"http://www.adserver.example/uV/cardask/unmo.aspx?a=" + UnAd.Ads[1][1], UnAd.Ads[1][2], UnAd.Ads[1][3]);
+            unAds[0] = new UnAd(content, UnAd.Ads[0][0], UnAd.Ads[0][1], UnAd.Ads[0][2], UnAd.Ads[0][3]);
+            (unAds[1] = new UnAd(content, UnAd.Ads[5][0], UnAd.Ads[5][1], UnAd.Ads[5][2], UnAd.Ads[5][3])).BoxAspect = .925f;
+            unAds[2] = new UnAd(content, UnAd.Ads[1][0], UnAd.Ads[1][1], UnAd.Ads[1][2], UnAd.Ads[1][3]);
 
-            unAds[3] = new UnAd(content, UnAd.Ads[3][0], @"http://www.adserver.example/uV/cardask/unmo.aspx?a=" + UnAd.Ads[3][1], UnAd.Ads[3][2], UnAd.Ads[3][3]);
+            unAds[3] = new UnAd(content, UnAd.Ads[3][0], UnAd.Ads[3][1], UnAd.Ads[3][2], UnAd.Ads[3][3]);
 
-            unAds[4] = new UnAd(content, UnAd.Ads[4][0], @"http://www.adserver.example/uV/cardask/unmo.aspx?a=" + UnAd.Ads[4][1], UnAd.Ads[4][2], UnAd.Ads[4][3]);
+            unAds[4] = new UnAd(content, UnAd.Ads[4][0], UnAd.Ads[4][1], UnAd.Ads[4][2], UnAd.Ads[4][3]);
 
-            UnAdComp ende = new UnAdComp(base.GetManager().Game, null, unAds, base.GetManager().Game.Content.Load<SpriteFont>(@"SpriteFonts\LucidaSans_12"), MainGame.Instance.Logo);
+            UnAdComp ende = new UnAdComp(base.GetDrawableMenu().Game, null, unAds, base.GetDrawableMenu().Game.Content.Load<SpriteFont>(@"SpriteFonts\LucidaSans_12"), MainGame.Instance.Logo);
             ende.Background = new Color(232, 248, 255);
             ende.ButtonTop = new Color(210, 241, 255);
             ende.ButtonBottom = new Color(105, 218, 60);
@@ -250,15 +250,15 @@ sealed class MainMenu2 : MenuScreen
             ende.ButtonSpacing = 6;
             ende.ApplyColors();
 
-            base.GetManager().AddScreen(new ActiveScreen(ende));
+            base.GetDrawableMenu().AddComponent(new ActiveScreen(ende));
         }
-        else if (msw.GetOption() == StringLookup.Get(-245427201))
+        else if (msw.GetText() == StringLookup.Get(-245427201))
         {
             if (Gamer.SignedInGamers[MainGame.Instance.ActivePlayer] != null)
             {
                 try
                 {
-                    List<FriendGamer> recip = MainGame.GetFriends(Gamer.SignedInGamers[MainGame.Instance.ActivePlayer]);
+                    List<FriendGamer> recip = MainGame.GetOnlineFriends(Gamer.SignedInGamers[MainGame.Instance.ActivePlayer]);
                     Gamer[] recip_ = new Gamer[recip.Count];
                     for (int i = 0; i < recip_.Length; ++i)
                         recip_[i] = recip[i];
@@ -277,26 +277,26 @@ sealed class MainMenu2 : MenuScreen
             }
 
             if (!Guide.IsVisible)
-                base.GetManager().AddScreen(new ErrorState(StringLookup.Get(-245420904), StringLookup.Get(-245424742), StringLookup.Get(-245420602)));
+                base.GetDrawableMenu().AddComponent(new ErrorState(StringLookup.Get(-245420904), StringLookup.Get(-245424742), StringLookup.Get(-245420602)));
         }
-        else if (msw.GetOption() == StringLookup.Get(-245420040))
+        else if (msw.GetText() == StringLookup.Get(-245420040))
         {
             SignedInGamer active = Gamer.SignedInGamers[MainGame.Instance.ActivePlayer];
 
-            if (MainGame.IsTrialMode())
-                base.GetManager().AddScreen(new ErrorState(StringLookup.Get(-245420566), StringLookup.Get(-245424800) + QuestionScreen.Questions.Count + StringLookup.Get(-245424676), StringLookup.Get(-245420602)));
+            if (MainGame.IsTrial())
+                base.GetDrawableMenu().AddComponent(new ErrorState(StringLookup.Get(-245420566), StringLookup.Get(-245424800) + QuestionScreen.Questions.Count + StringLookup.Get(-245424676), StringLookup.Get(-245420602)));
             else if (active != null && active.Tag != null)
-                base.GetManager().AddScreen(new LeaderboardScreen(MainGame.Instance.ActivePlayer));
+                base.GetDrawableMenu().AddComponent(new LeaderboardScreen(MainGame.Instance.ActivePlayer));
             else
-                base.GetManager().AddScreen(new ErrorState(StringLookup.Get(-245420904), StringLookup.Get(-245424497), StringLookup.Get(-245420602)));
+                base.GetDrawableMenu().AddComponent(new ErrorState(StringLookup.Get(-245420904), StringLookup.Get(-245424497), StringLookup.Get(-245420602)));
         }
-        else if (msw.GetOption() == StringLookup.Get(-245424957))
+        else if (msw.GetText() == StringLookup.Get(-245424957))
         {
             Haptics.Pulse(MainGame.Instance.ActivePlayer);
 
             try
             {
-                Session session = MainGame.Instance.GetOnlineManager().GetSession();
+                Session session = MainGame.Instance.GetTracker().GetMonitor();
                 if (exitCallback == null)
                     exitCallback = new Callback(ExitGame);
                 session.Register(exitCallback, true);
@@ -305,15 +305,15 @@ sealed class MainMenu2 : MenuScreen
         }
         #endregion
 
-        if (msw.GetOption() == StringLookup.Get(-245424520))
+        if (msw.GetText() == StringLookup.Get(-245424520))
             NoOp.DoNothing();
 
-        if (msw.GetOption() != StringLookup.Get(-245424957) && Gamer.SignedInGamers[MainGame.Instance.ActivePlayer] != null && Gamer.SignedInGamers[MainGame.Instance.ActivePlayer].Tag != null)
-            MainGame.SaveSettings(StringLookup.Get(-245420040).Equals(msw.GetOption()));
+        if (msw.GetText() != StringLookup.Get(-245424957) && Gamer.SignedInGamers[MainGame.Instance.ActivePlayer] != null && Gamer.SignedInGamers[MainGame.Instance.ActivePlayer].Tag != null)
+            MainGame.SyncActiveGamer(StringLookup.Get(-245420040).Equals(msw.GetText()));
 
     }
 
-    protected override bool IsSelectionEnabled { get { return this.selectionEnabled; } }
+    protected override bool ShouldPlaySelectSound() { return this.selectionEnabled; }
 
     internal static void ShowMainMenu()
     {
@@ -332,7 +332,7 @@ sealed class MainMenu2 : MenuScreen
             {
                 try
                 {
-                    MainGame.Instance.GetOnlineManager().Refresh();
+                    MainGame.Instance.GetTracker().QueueFirstTimeGreetings();
                 }
                 catch (Exception) { }
                 break;

@@ -20,29 +20,29 @@ sealed class MainMenuScreen : MenuScreen
 
         MenuItem resumeItem = new MenuItem(StringLookup.Get(-245426096), StringLookup.Get(-245426099), sFont, 0.85f);
         MenuItem quitItem = new MenuItem(StringLookup.Get(-245426153), StringLookup.Get(-245426174), sFont, 0.85f);
-        itemNames.Add(resumeItem);
-        itemNames.Add(quitItem);
+        GetEntries().Add(resumeItem);
+        GetEntries().Add(quitItem);
 
         base.LoadContent();
     }
 
     public override void HandleInput(InputState input)
     {
-        if (input.Pressed(Buttons.Start))
+        if (input.IsButtonPressed(Buttons.Start))
         {
-            HandleBack();
+            OnCancel();
             return;
         }
 
         base.HandleInput(input);
     }
 
-    protected override void HandleBack(int index)
+    protected override void OnSelectEntry(int index)
     {
         if (index != 0)
         {
             RoundScreen round = null;
-            foreach (GameScreen screen in ScreenManager.GetScreens())
+            foreach (GameScreen screen in GetDrawableMenu().GetComponents())
             {
                 if (screen.GetType() == typeof(RoundScreen) || screen.GetType() == typeof(FlowController))
                     round = (RoundScreen)screen;
@@ -50,20 +50,20 @@ sealed class MainMenuScreen : MenuScreen
 
             if (round != null)
             {
-                round.CloseMenu();
+                round.ExitScreen();
                 if (round.GetActiveChild() != null)
-                    round.GetActiveChild().CloseMenu();
+                    round.GetActiveChild().ExitScreen();
             }
         }
 
-        base.HandleBack(index);
-        CloseMenu();
+        base.OnSelectEntry(index);
+        ExitScreen();
     }
 
     public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
     {
         if (coveredByOtherScreen || otherScreenHasFocus && !Guide.IsVisible)
-            CloseMenu();
+            ExitScreen();
 
         base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
     }

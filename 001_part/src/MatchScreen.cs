@@ -1,6 +1,6 @@
 /*
- * Main menu. It builds its entries once, keeping the purchase entry only while MainGame.mf() is
- * true and the credits entry only while it is false. If mf() becomes false later, Update swaps
+ * Main menu. It builds its entries once, keeping the purchase entry only while MainGame.IsTrial() is
+ * true and the credits entry only while it is false. If IsTrial() becomes false later, Update swaps
  * purchase for credits. The player who presses select becomes ActivePlayer. A chosen entry is
  * routed by comparing its text with the same decoded strings used to build it, and it opens
  * another screen, a marketplace or a message dialog.
@@ -18,8 +18,8 @@ sealed class MatchScreen : MenuScreen {
     MenuItem purchaseEntry;
     MenuItem creditsEntry;
 
-    public MatchScreen() : base(StringLookup.DecodeString(-245423650)) {
-        MainGame.Instance.mf(GameState2.Preliminary);
+    public MatchScreen() : base(StringLookup.Get(-245423650)) {
+        MainGame.Instance.SetState(GameState2.MainMenu);
     }
 
     static MatchScreen() {
@@ -30,9 +30,9 @@ sealed class MatchScreen : MenuScreen {
         base.LoadContent();
 
         foreach (MenuItem entry in BuildEntries()) {
-            // Purchase is listed only while mf() is true. Otherwise the field is cleared so later
+            // Purchase is listed only while IsTrial() is true. Otherwise the field is cleared so later
             // checks skip it.
-            if (entry != purchaseEntry || MainGame.mf()) {
+            if (entry != purchaseEntry || MainGame.IsTrial()) {
                 GetEntries().Add(entry);
             } else {
                 purchaseEntry = null;
@@ -47,24 +47,24 @@ sealed class MatchScreen : MenuScreen {
     MenuItem[] BuildEntries() {
         List<MenuItem> entries = new List<MenuItem>(4);
 
-        entries.Add(new MenuItem(StringLookup.DecodeString(-245423666), StringLookup.DecodeString(-245423675),
+        entries.Add(new MenuItem(StringLookup.Get(-245423666), StringLookup.Get(-245423675),
             MenuScreen.EntryFont, 1.4f));
-        entries.Add(new MenuItem(StringLookup.DecodeString(-245423790), StringLookup.DecodeString(-245423802),
+        entries.Add(new MenuItem(StringLookup.Get(-245423790), StringLookup.Get(-245423802),
             MenuScreen.EntryFont, 0.925f));
-        entries.Add(new MenuItem(StringLookup.DecodeString(-245423469), StringLookup.DecodeString(-245423487),
+        entries.Add(new MenuItem(StringLookup.Get(-245423469), StringLookup.Get(-245423487),
             MenuScreen.EntryFont, 1.05f));
-        entries.Add(purchaseEntry = new MenuItem(StringLookup.DecodeString(-245423607), StringLookup.DecodeString(-245423559),
+        entries.Add(purchaseEntry = new MenuItem(StringLookup.Get(-245423607), StringLookup.Get(-245423559),
             MenuScreen.EntryFont, 1));
 
         // Credits is always built and kept in a field, even when it isn't listed, so Update can
         // insert it later.
-        creditsEntry = new MenuItem(StringLookup.DecodeString(-245418802), StringLookup.DecodeString(-245423250), MenuScreen.EntryFont, 0.925f);
+        creditsEntry = new MenuItem(StringLookup.Get(-245418802), StringLookup.Get(-245423250), MenuScreen.EntryFont, 0.925f);
 
-        if (!MainGame.mf()) {
+        if (!MainGame.IsTrial()) {
             entries.Add(creditsEntry);
         }
 
-        entries.Add(new MenuItem(StringLookup.DecodeString(-245423356), StringLookup.DecodeString(-245423306),
+        entries.Add(new MenuItem(StringLookup.Get(-245423356), StringLookup.Get(-245423306),
             MenuScreen.EntryFont, 1.05f));
 
         return entries.ToArray();
@@ -85,7 +85,7 @@ sealed class MatchScreen : MenuScreen {
         if (playerIndex >= 0) {
             MainGame.Instance.ActivePlayer = (PlayerIndex)playerIndex;
 
-            MainGame.mf(false);
+            MainGame.SyncActiveGamer(false);
         }
 
         base.HandleInput(input);
@@ -94,19 +94,19 @@ sealed class MatchScreen : MenuScreen {
     public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen) {
         // The state is set only while no other screen has focus.
         if (!otherScreenHasFocus) {
-            MainGame.Instance.mf(GameState2.Preliminary);
+            MainGame.Instance.SetState(GameState2.MainMenu);
         }
 
-        if (!levelMenuShown && MainGame.mf()) {
-            wu().AddComponent(new LevelMenu());
+        if (!levelMenuShown && MainGame.IsTrial()) {
+            GetDrawableMenu().AddComponent(new LevelMenu());
 
             levelMenuShown = true;
         }
 
-        // One-time swap: both fields are nulled afterwards, so this runs once. It runs when mf()
+        // One-time swap: both fields are nulled afterwards, so this runs once. It runs when IsTrial()
         // is false and either entry is still in a field.
         if (purchaseEntry != null || creditsEntry != null) {
-            if (!MainGame.mf()) {
+            if (!MainGame.IsTrial()) {
                 if (purchaseEntry != null && GetEntries().Contains(purchaseEntry)) {
                     GetEntries().Remove(purchaseEntry);
                 }
@@ -114,9 +114,9 @@ sealed class MatchScreen : MenuScreen {
                 purchaseEntry = null;
 
                 if (creditsEntry != null && !GetEntries().Contains(creditsEntry)) {
-                    // With mf() true the list was play, e1, e2, purchase, last. Removing purchase
+                    // With IsTrial() true the list was play, e1, e2, purchase, last. Removing purchase
                     // and inserting at index 3 gives play, e1, e2, credits, last, the same order
-                    // built when mf() is false.
+                    // built when IsTrial() is false.
                     GetEntries().Insert(3, creditsEntry);
                 }
 
@@ -134,12 +134,12 @@ sealed class MatchScreen : MenuScreen {
 
         MenuItem entry = (MenuItem)GetEntries()[index];
 
-        if (entry.GetText() == StringLookup.DecodeString(-245423666)) {
-            wu().AddComponent(new MainMenu());
-        } else if (entry.GetText() == StringLookup.DecodeString(-245418802)) {
-            wu().AddComponent(new CreditsScreen());
-        } else if (entry.GetText() == StringLookup.DecodeString(-245423469)) {
-            wu().AddComponent(new LevelMenu());
+        if (entry.GetText() == StringLookup.Get(-245423666)) {
+            GetDrawableMenu().AddComponent(new MainMenu());
+        } else if (entry.GetText() == StringLookup.Get(-245418802)) {
+            GetDrawableMenu().AddComponent(new CreditsScreen());
+        } else if (entry.GetText() == StringLookup.Get(-245423469)) {
+            GetDrawableMenu().AddComponent(new LevelMenu());
         } else if (purchaseEntry != null && entry == purchaseEntry) {
             // The marketplace opens only for a signed-in gamer in the ActivePlayer slot who may
             // buy content. Return skips the fallback dialog. An exception is swallowed and falls
@@ -159,20 +159,20 @@ sealed class MatchScreen : MenuScreen {
 
             // The fallback dialog is added only when the Guide isn't showing.
             if (!Guide.IsVisible) {
-                wu().AddComponent(new ErrorState(StringLookup.DecodeString(-245420904), StringLookup.DecodeString(-245420915),
-                    StringLookup.DecodeString(-245420602)));
+                GetDrawableMenu().AddComponent(new ErrorState(StringLookup.Get(-245420904), StringLookup.Get(-245420915),
+                    StringLookup.Get(-245420602)));
             }
-        } else if (entry.GetText() == StringLookup.DecodeString(-245423790)) {
-            // While mf() is true this shows a dialog with the question count instead of opening
+        } else if (entry.GetText() == StringLookup.Get(-245423790)) {
+            // While IsTrial() is true this shows a dialog with the question count instead of opening
             // LevelMenu2.
-            if (MainGame.mf()) {
-                wu().AddComponent(new ErrorState(StringLookup.DecodeString(-245420566), string.Concat(StringLookup.DecodeString(-245420643),
-                    QuestionScreen.Questions.Count, StringLookup.DecodeString(-245420697)), StringLookup.DecodeString(-245420602)));
+            if (MainGame.IsTrial()) {
+                GetDrawableMenu().AddComponent(new ErrorState(StringLookup.Get(-245420566), string.Concat(StringLookup.Get(-245420643),
+                    QuestionScreen.Questions.Count, StringLookup.Get(-245420697)), StringLookup.Get(-245420602)));
             } else {
-                wu().AddComponent(new LevelMenu2());
+                GetDrawableMenu().AddComponent(new LevelMenu2());
             }
-        } else if (entry.GetText() == StringLookup.DecodeString(-245423356)) {
-            wu().AddComponent(new MainMenu2());
+        } else if (entry.GetText() == StringLookup.Get(-245423356)) {
+            GetDrawableMenu().AddComponent(new MainMenu2());
         }
     }
 }

@@ -30,18 +30,18 @@ class MenuItem : IMenuItem
 
 	void SetScale(float value) { scale = value; }
 
-	public override int MeasureHeight(RenderContext context) { return (int)(Font().MeasureString(Label()) * Scale()).Y; }
+	public override int GetHeight(RenderContext context) { return (int)(Font().MeasureString(GetText()) * Scale()).Y; }
 
-	public override void Draw6(RenderContext context, Vector2 position, bool isSelected, GameTime gameTime)
+	public override void Draw(RenderContext context, Vector2 position, bool isSelected, GameTime gameTime)
 	{
-		Color textColor = new Color(50, 50, 50, (int)context.TransitionAlpha());
-		MainGame.Instance.GetSpriteBatch().DrawString(Font(), Label(), position, textColor, 0f,
+		Color textColor = new Color(50, 50, 50, (int)context.GetTransitionAlpha());
+		MainGame.Instance.GetSpriteBatch().DrawString(Font(), GetText(), position, textColor, 0f,
 			Vector2.Zero, Scale() * (isSelected ? 1.05f : 1f), SpriteEffects.None, 0f
 		);
 		if (isSelected)
 		{
 			// Fancy effect if selected.
-			MainGame.Instance.GetSpriteBatch().DrawString(Font(), Label(), position + Vector2.One * 2f, MainGame.Instance.AlertColor * (1f - context.TransitionPosition()), 0f,
+			MainGame.Instance.GetSpriteBatch().DrawString(Font(), GetText(), position + Vector2.One * 2f, MainGame.Instance.AlertColor * (1f - context.GetTransitionPosition()), 0f,
 				Vector2.Zero, Scale() * 1.05f, SpriteEffects.None, 0f
 			);
 		}

@@ -13,7 +13,7 @@ class MenuScreen : RenderContext {
     /// Entries and title are both positioned relative to this point: entries 400 px left and 120 px
     /// up, title 170 px up.
     /// </summary>
-    protected readonly Vector2 Origin = MainGame.Instance.xt();
+    protected readonly Vector2 Origin = MainGame.Instance.GetCenter();
     private static readonly Vector2 entriesOffset = new Vector2(-400, -120);
     private static readonly Vector2 titleOffset = new Vector2(0, -170);
     public static SpriteFont TitleFont = null;
@@ -35,7 +35,7 @@ class MenuScreen : RenderContext {
     /// Text box for the description, 490 by 300 px, placed from half of xs() and half of mg().
     /// </summary>
     public virtual Rectangle Bounds() {
-        return new Rectangle(MainGame.Instance.xs() / 2 - 90, MainGame.Instance.mg() / 2 - 120, 490, 300);
+        return new Rectangle(MainGame.Instance.GetWidth() / 2 - 90, MainGame.Instance.GetHeight() / 2 - 120, 490, 300);
     }
 
     public override SpriteFont GetFont() {
@@ -45,28 +45,28 @@ class MenuScreen : RenderContext {
     public override void LoadContent() {
         // Static fonts are loaded only on first use and then shared by every menu screen.
         if (TitleFont == null) {
-            TitleFont = MainGame.Instance.Content.Load<SpriteFont>(StringLookup.DecodeString(-245424542));
+            TitleFont = MainGame.Instance.Content.Load<SpriteFont>(StringLookup.Get(-245424542));
         }
 
         if (EntryFont == null) {
-            EntryFont = MainGame.Instance.Content.Load<SpriteFont>(StringLookup.DecodeString(-245417722));
+            EntryFont = MainGame.Instance.Content.Load<SpriteFont>(StringLookup.Get(-245417722));
         }
 
         base.LoadContent();
     }
 
-    public override void Draw7(GameTime gameTime) {
-        Color panelColor = Color.White * (1 - wr());
+    public override void Draw(GameTime gameTime) {
+        Color panelColor = Color.White * (1 - GetTransitionPosition());
 
         // The panel texture is centred on Origin by subtracting half its size.
         Vector2 panelOrigin = new Vector2(QuestionScreen.PanelTexture.Width, QuestionScreen.PanelTexture.Height) / 2;
 
-        MainGame.Instance.xo().Draw(QuestionScreen.PanelTexture, Origin - panelOrigin, panelColor);
+        MainGame.Instance.GetSpriteBatch().Draw(QuestionScreen.PanelTexture, Origin - panelOrigin, panelColor);
 
         // descriptionOptions is one static object, so its colour is set again before each draw.
         // The shadow pass uses a sixth of ws() as alpha, and the text pass below uses the full
         // value.
-        descriptionOptions.sz(new Color(30, 30, 30, (int)(ws() / 6)));
+        descriptionOptions.SetColor(new Color(30, 30, 30, (int)(GetTransitionAlpha() / 6)));
 
         Rectangle shadowBounds = Bounds();
 
@@ -75,35 +75,35 @@ class MenuScreen : RenderContext {
         shadowBounds.Y += 2;
 
         if (GetSelectedEntry() != null) {
-            TextExtensions.DrawWrappedText(MainGame.Instance.xo(), EntryFont,
+            TextExtensions.DrawWrappedText(MainGame.Instance.GetSpriteBatch(), EntryFont,
                 (GetSelectedEntry() as MenuItem).Text(), shadowBounds, descriptionOptions);
 
-            descriptionOptions.sz(new Color(30, 30, 30, (int)ws()));
-            TextExtensions.DrawWrappedText(MainGame.Instance.xo(), EntryFont,
+            descriptionOptions.SetColor(new Color(30, 30, 30, (int)GetTransitionAlpha()));
+            TextExtensions.DrawWrappedText(MainGame.Instance.GetSpriteBatch(), EntryFont,
                 (GetSelectedEntry() as MenuItem).Text(), Bounds(), descriptionOptions);
         }
 
         // Base drawing comes last, so the title and entries appear over the panel and the
         // description.
-        base.Draw7(gameTime);
+        base.Draw(gameTime);
     }
 
     protected override void OnSelectEntry(int index) {
         if (ShouldPlaySelectSound()) {
             // Select and cancel use the same sound, at volume 0.475 and 0.4.
-            MainGame.Instance.SoundEffects[StringLookup.DecodeString(-245418634)].Play(0.475f, 0, 0);
+            MainGame.Instance.SoundEffects[StringLookup.Get(-245418634)].Play(0.475f, 0, 0);
         }
 
-        Haptics.tr(MainGame.Instance.ActivePlayer);
+        Haptics.Pulse(MainGame.Instance.ActivePlayer);
         base.OnSelectEntry(index);
     }
 
     protected override void OnCancel() {
         if (ShouldPlayConfirmSound()) {
-            MainGame.Instance.SoundEffects[StringLookup.DecodeString(-245418634)].Play(0.4f, 0, 0);
+            MainGame.Instance.SoundEffects[StringLookup.Get(-245418634)].Play(0.4f, 0, 0);
         }
 
-        Haptics.tr(MainGame.Instance.ActivePlayer);
+        Haptics.Pulse(MainGame.Instance.ActivePlayer);
         base.OnCancel();
     }
 
@@ -111,7 +111,7 @@ class MenuScreen : RenderContext {
         if (CanPlayNavigationSound()) {
             // The navigation sound plays on the press edge, before base input moves the selection.
             if (input.IsUpPressed() || input.IsDownPressed()) {
-                MainGame.Instance.SoundEffects[StringLookup.DecodeString(-245418180)].Play(0.5f, 0, 0);
+                MainGame.Instance.SoundEffects[StringLookup.Get(-245418180)].Play(0.5f, 0, 0);
             }
         }
 

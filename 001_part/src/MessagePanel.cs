@@ -5,11 +5,11 @@ sealed class MessagePanel : ErrorState
 {
 	public MessagePanel(string caption) : base(caption, string.Empty, null)
 	{
-		if (US == null)
+		if (TitleFont == null)
 			LoadContent();
 
 
-		Size = US.MeasureString(caption) + (Vector2.One * 60);
+		Size = TitleFont.MeasureString(caption) + (Vector2.One * 60);
 		Size.Y += 100;
 
 		m_rArea = new Rectangle(30, 30, (int)Size.X, (int)Size.Y + 0);

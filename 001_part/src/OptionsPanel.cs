@@ -38,16 +38,16 @@ sealed class OptionsPanel : ErrorState
 
     public override void HandleInput(InputState wrap)
     {
-        if (wrap.ButtonPressed(Buttons.DPadDown, MainGame.Instance.ActivePlayer) ||
-            wrap.ButtonPressed(Buttons.LeftThumbstickDown, MainGame.Instance.ActivePlayer) ||
-            wrap.ButtonPressed(Buttons.RightThumbstickDown, MainGame.Instance.ActivePlayer) ||
-            wrap.KeyPressed(Keys.Down))
+        if (wrap.IsButtonPressed(Buttons.DPadDown, MainGame.Instance.ActivePlayer) ||
+            wrap.IsButtonPressed(Buttons.LeftThumbstickDown, MainGame.Instance.ActivePlayer) ||
+            wrap.IsButtonPressed(Buttons.RightThumbstickDown, MainGame.Instance.ActivePlayer) ||
+            wrap.IsKeyPressed(Keys.Down))
             CurTopIndex = CurTopIndex + 1;
 
-        if (wrap.ButtonPressed(Buttons.DPadUp, MainGame.Instance.ActivePlayer) ||
-            wrap.ButtonPressed(Buttons.LeftThumbstickUp, MainGame.Instance.ActivePlayer) ||
-            wrap.ButtonPressed(Buttons.RightThumbstickUp, MainGame.Instance.ActivePlayer) ||
-            wrap.KeyPressed(Keys.Up))
+        if (wrap.IsButtonPressed(Buttons.DPadUp, MainGame.Instance.ActivePlayer) ||
+            wrap.IsButtonPressed(Buttons.LeftThumbstickUp, MainGame.Instance.ActivePlayer) ||
+            wrap.IsButtonPressed(Buttons.RightThumbstickUp, MainGame.Instance.ActivePlayer) ||
+            wrap.IsKeyPressed(Keys.Up))
             CurTopIndex = CurTopIndex - 1;
 
         base.HandleInput(wrap);

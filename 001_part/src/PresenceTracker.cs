@@ -27,7 +27,7 @@ sealed class PresenceTracker : DrawableGameComponent
 
 	internal PresenceTracker() : base(MainGame.Instance)
 	{
-		using(IsolatedStorageFile storage = MainGame.GetGlobalStorage())
+		using(IsolatedStorageFile storage = MainGame.GetStorage())
 		{
 			try
 			{
@@ -62,9 +62,9 @@ sealed class PresenceTracker : DrawableGameComponent
 	
 	const int STATS_CHECK_LEN = 100;
 	
-	internal static readonly string SaveFileName = StringLookup.RawStringInject(-245419763);
+	internal static readonly string SaveFileName = StringLookup.Get(-245419763);
 	
-	internal static readonly string GamerFileFormat = StringLookup.RawStringInject(-245419713);
+	internal static readonly string GamerFileFormat = StringLookup.Get(-245419713);
 	
 	static readonly SaveSlot[] uInt32 = new SaveSlot[1];
 	
@@ -82,7 +82,7 @@ sealed class PresenceTracker : DrawableGameComponent
 			ProgressRecord tag = gamer.Tag as ProgressRecord;
 			if(tag != null && tag.Coins++ < 200)
 			{
-				sb.Append(tag.Name).Append(StringLookup.RawStringInject(-245419731));
+				sb.Append(tag.Name).Append(StringLookup.Get(-245419731));
 				tag.IsActive = true;
 			}
 		}
@@ -90,7 +90,7 @@ sealed class PresenceTracker : DrawableGameComponent
 		if(sb.Length >= 2)
 		{
 			sb.Length -= 2;
-			additions.Add(new Message(sb.Append(StringLookup.RawStringInject(-245419302)).ToString()));
+			additions.Add(new Message(sb.Append(StringLookup.Get(-245419302)).ToString()));
 		}
 		
 		if(p)
@@ -101,7 +101,7 @@ sealed class PresenceTracker : DrawableGameComponent
 				ProgressRecord tag = gamer.Tag as ProgressRecord;
 				if(tag != null && tag.Stars++ < 100)
 				{
-					sb.Append(tag.Name).Append(StringLookup.RawStringInject(-245419731));
+					sb.Append(tag.Name).Append(StringLookup.Get(-245419731));
 					tag.IsActive = true;
 				}
 			}
@@ -109,7 +109,7 @@ sealed class PresenceTracker : DrawableGameComponent
 			if(sb.Length >= 2)
 			{
 				sb.Length -= 2;
-				additions.Add(new Message(sb.Append(StringLookup.RawStringInject(-245419322)).ToString()));
+				additions.Add(new Message(sb.Append(StringLookup.Get(-245419322)).ToString()));
 			}
 		}
 		
@@ -121,14 +121,14 @@ sealed class PresenceTracker : DrawableGameComponent
 				ProgressRecord tag = gamer.Tag as ProgressRecord;
 				if(tag == null || tag.HasTrophy)
 					continue;
-				sb.Append(tag.Name).Append(StringLookup.RawStringInject(-245419731));
+				sb.Append(tag.Name).Append(StringLookup.Get(-245419731));
 				tag.IsActive = tag.HasTrophy = true;
 			}
 			
 			if(sb.Length >= 2)
 			{
 				sb.Length -= 2;
-				additions.Add(new Message(sb.Append(StringLookup.RawStringInject(-245419283)).Append(10).ToString()));
+				additions.Add(new Message(sb.Append(StringLookup.Get(-245419283)).Append(10).ToString()));
 			}
 		}
 	}
@@ -146,19 +146,19 @@ sealed class PresenceTracker : DrawableGameComponent
 			ProgressRecord dat = q.Tag as ProgressRecord;
 			if(dat.Gems++ < 200)
 			{
-				listing.Append(dat.Name).Append(StringLookup.RawStringInject(-245419731));
+				listing.Append(dat.Name).Append(StringLookup.Get(-245419731));
 				dat.IsActive = true;
 			}
 			
 			if(pts == 0 && dat.Upgrades++ < 10)
 			{
-				defaultStringBuilder.Append(dat.Name).Append(StringLookup.RawStringInject(-245419731));
+				defaultStringBuilder.Append(dat.Name).Append(StringLookup.Get(-245419731));
 				dat.IsActive = true;
 			}
 			
 			if(pts == 69 && dat.Badges++ < 5)
 			{
-				resetStringBuilder.Append(dat.Name).Append(StringLookup.RawStringInject(-245419731));
+				resetStringBuilder.Append(dat.Name).Append(StringLookup.Get(-245419731));
 				dat.IsActive = true;
 			}
 		}
@@ -166,21 +166,21 @@ sealed class PresenceTracker : DrawableGameComponent
 		if(listing.Length > 1)
 		{
 			listing.Length -= 2;
-			listing.Append(StringLookup.RawStringInject(-245419384));
+			listing.Append(StringLookup.Get(-245419384));
 			additions.Add(new Message(listing.ToString()));
 		}
 		
 		if(defaultStringBuilder != null && defaultStringBuilder.Length > 1)
 		{
 			defaultStringBuilder.Length -= 2;
-			defaultStringBuilder.Append(StringLookup.RawStringInject(-245419343)).Append(9);
+			defaultStringBuilder.Append(StringLookup.Get(-245419343)).Append(9);
 			additions.Add(new Message(defaultStringBuilder.ToString()));
 		}
 		
 		if(resetStringBuilder != null && resetStringBuilder.Length > 1)
 		{
 			resetStringBuilder.Length -= 2;
-			resetStringBuilder.Append(StringLookup.RawStringInject(-245419428));
+			resetStringBuilder.Append(StringLookup.Get(-245419428));
 			additions.Add(new Message(resetStringBuilder.ToString()));
 		}
 	}
@@ -211,17 +211,17 @@ sealed class PresenceTracker : DrawableGameComponent
 			
 			if(thresh[1] == score && !p.HasCrown)
 			{
-				sb.Append(p.Name).Append(StringLookup.RawStringInject(-245419731));
+				sb.Append(p.Name).Append(StringLookup.Get(-245419731));
 				p.HasCrown = p.IsActive = true;
 			}
 			else if(thresh[2] == score && !p.HasBanner)
 			{
-				sb.Append(p.Name).Append(StringLookup.RawStringInject(-245419731));
+				sb.Append(p.Name).Append(StringLookup.Get(-245419731));
 				p.HasBanner = p.IsActive = true;
 			}
 			else if(thresh[3] == score && !p.HasCup)
 			{
-				sb.Append(p.Name).Append(StringLookup.RawStringInject(-245419731));
+				sb.Append(p.Name).Append(StringLookup.Get(-245419731));
 				p.HasCup = p.IsActive = true;
 			}
 		}
@@ -231,13 +231,13 @@ sealed class PresenceTracker : DrawableGameComponent
 		
 		sb.Length -= 2;
 		if(thresh[1] == score)
-			sb.Append(StringLookup.RawStringInject(-245419394)).Append(20);
+			sb.Append(StringLookup.Get(-245419394)).Append(20);
 		
 		if(thresh[2] == score)
-			sb.Append(StringLookup.RawStringInject(-245419424)).Append(50);
+			sb.Append(StringLookup.Get(-245419424)).Append(50);
 		
 		if(thresh[3] == score)
-			sb.Append(StringLookup.RawStringInject(-245419510)).Append(75);
+			sb.Append(StringLookup.Get(-245419510)).Append(75);
 		
 		additions.Add(new Message(sb.ToString()));
 	}
@@ -246,21 +246,21 @@ sealed class PresenceTracker : DrawableGameComponent
 	{
 		if(Gamer.SignedInGamers[who] == null)
 		{
-			additions.Add(new Message(StringLookup.RawStringInject(-245419470)));
+			additions.Add(new Message(StringLookup.Get(-245419470)));
 			return;
 		}
 		
 		if(Gamer.SignedInGamers[who].Tag == null)
 		{
-			additions.Add(new Message(StringLookup.RawStringInject(-245419041)));
+			additions.Add(new Message(StringLookup.Get(-245419041)));
 			return;
 		}
 		
-		if(Gamer.SignedInGamers[who].Tag as string == StringLookup.RawStringInject(-245419011))
+		if(Gamer.SignedInGamers[who].Tag as string == StringLookup.Get(-245419011))
 			return;
 		
 		ProgressRecord dat = Gamer.SignedInGamers[who].Tag as ProgressRecord;
-		additions.Add(new Message(string.Format(StringLookup.RawStringInject(-245419029), dat.Name, dat.Level, ProgressRecord.ComputeScore(dat))));
+		additions.Add(new Message(string.Format(StringLookup.Get(-245419029), dat.Name, dat.Level, ProgressRecord.ComputeScore(dat))));
 	}
 	
 	public void QueueFirstTimeGreetings()
@@ -272,7 +272,7 @@ sealed class PresenceTracker : DrawableGameComponent
 			if(!(gamer.Tag is ProgressRecord) || (gamer.Tag as ProgressRecord).HasMedal)
 				continue;
 			
-			sb.Append(gamer.Gamertag).Append(StringLookup.RawStringInject(-245419731));
+			sb.Append(gamer.Gamertag).Append(StringLookup.Get(-245419731));
 			(gamer.Tag as ProgressRecord).HasMedal = true;
 		}
 
@@ -280,7 +280,7 @@ sealed class PresenceTracker : DrawableGameComponent
 			return;
 
 		sb.Length -= 2;
-		additions.Add(new Message(sb.Append(StringLookup.RawStringInject(-245419077)).Append(30).ToString()));
+		additions.Add(new Message(sb.Append(StringLookup.Get(-245419077)).Append(30).ToString()));
 	}
 	
 	void GFScore(int count)
@@ -290,8 +290,8 @@ sealed class PresenceTracker : DrawableGameComponent
 		
 		StringBuilder sb = new StringBuilder();
 		int bonus = count < 7 ? 10 : count < 11 ? 20 : 30;
-		string tier = count < 7 ? StringLookup.RawStringInject(-245419179) :
-				count < 11 ? StringLookup.RawStringInject(-245419176) : StringLookup.RawStringInject(-245419092);
+		string tier = count < 7 ? StringLookup.Get(-245419179) :
+				count < 11 ? StringLookup.Get(-245419176) : StringLookup.Get(-245419092);
 		
 		foreach(SignedInGamer q in Gamer.SignedInGamers)
 		{
@@ -302,14 +302,14 @@ sealed class PresenceTracker : DrawableGameComponent
 			{
 				p.Kills += bonus;
 				p.IsActive = true;
-				sb.Append(p.Name).Append(StringLookup.RawStringInject(-245419731));
+				sb.Append(p.Name).Append(StringLookup.Get(-245419731));
 			}
 		}
 		
 		if(sb.Length > 1)
 		{
 			sb.Length -= 2;
-			additions.Add(new Message(sb.Append(StringLookup.RawStringInject(-245419199)).Append(tier).Append(StringLookup.RawStringInject(-245419157)).Append(bonus).ToString()));
+			additions.Add(new Message(sb.Append(StringLookup.Get(-245419199)).Append(tier).Append(StringLookup.Get(-245419157)).Append(bonus).ToString()));
 		}
 	}
 	
@@ -334,13 +334,13 @@ sealed class PresenceTracker : DrawableGameComponent
 				{
 					pending[j].Distance += pts;
 					pending[j].IsActive = true;
-					sb.Append(pending[j].Name).Append(StringLookup.RawStringInject(-245419731));
+					sb.Append(pending[j].Name).Append(StringLookup.Get(-245419731));
 					if(pending[j].Distance >= 300)
 						pending.RemoveAt(j--);
 				}
 				
 				sb.Length -= 2;
-				sb.Append(StringLookup.RawStringInject(-245419162)).Append(i + 1).Append(StringLookup.RawStringInject(-245419254)).Append(pts);
+				sb.Append(StringLookup.Get(-245419162)).Append(i + 1).Append(StringLookup.Get(-245419254)).Append(pts);
 				additions.Add(new Message(sb.ToString()));
 			}
 			sb.Length = 0;
@@ -355,13 +355,13 @@ sealed class PresenceTracker : DrawableGameComponent
 			if(!(q.Tag is ProgressRecord) || (q.Tag as ProgressRecord).HasRibbon)
 				continue;
 			
-			sb.Append(q.Gamertag).Append(StringLookup.RawStringInject(-245419731));
+			sb.Append(q.Gamertag).Append(StringLookup.Get(-245419731));
 			(q.Tag as ProgressRecord).HasRibbon = (q.Tag as ProgressRecord).IsActive = true;
 		}
 		if(sb.Length < 2)
 			return;
 		sb.Length -= 2;
-		additions.Add(new Message(sb.Append(StringLookup.RawStringInject(-245419264)).Append(10).ToString()));
+		additions.Add(new Message(sb.Append(StringLookup.Get(-245419264)).Append(10).ToString()));
 	}
 	
 	void StatsPromo()
@@ -374,14 +374,14 @@ sealed class PresenceTracker : DrawableGameComponent
 			ProgressRecord p = q.Tag as ProgressRecord;
 			if(p.Quests++ < 5)
 			{
-				sb.Append(q.Gamertag).Append(StringLookup.RawStringInject(-245419731));
+				sb.Append(q.Gamertag).Append(StringLookup.Get(-245419731));
 				(q.Tag as ProgressRecord).IsActive = true;
 			}
 		}
 		if(sb.Length < 2)
 			return;
 		sb.Length -= 2;
-		additions.Add(new Message(sb.Append(StringLookup.RawStringInject(-245419227)).Append(10).ToString()));
+		additions.Add(new Message(sb.Append(StringLookup.Get(-245419227)).Append(10).ToString()));
 	}
 	
 	void SignedInUpdate(object sender, SignedInEventArgs e)
@@ -391,7 +391,7 @@ sealed class PresenceTracker : DrawableGameComponent
 		
 		if(premiumPromoTimeout > TimeSpan.Zero)
 		{
-			e.Gamer.Tag = StringLookup.RawStringInject(-245419011);
+			e.Gamer.Tag = StringLookup.Get(-245419011);
 			return;
 		}
 		
@@ -401,7 +401,7 @@ sealed class PresenceTracker : DrawableGameComponent
 		{
 			PlayerIndex overrideWith = MainGame.Instance.ActivePlayer;
 			MainGame.Instance.ActivePlayer = e.Gamer.PlayerIndex;
-			MainGame.SetIsPaused(true);
+			MainGame.SyncActiveGamer(true);
 			MainGame.Instance.ActivePlayer = overrideWith;
 		}
 	}
@@ -417,10 +417,10 @@ sealed class PresenceTracker : DrawableGameComponent
 	int GetHighscore(string gamertag)
 	{
 		int hiscore = -1;
-		if(Store.GetHighscore(0, gamertag))
+		if(Store.HasValue(0, gamertag))
 		{
-			Store.GetHighscore(0, uInt32, gamertag);
-			hiscore = uInt32[0].GetData();
+			Store.FindIndex(0, uInt32, gamertag);
+			hiscore = uInt32[0].GetTrophies();
 		}
 		return hiscore;
 	}
@@ -432,24 +432,24 @@ sealed class PresenceTracker : DrawableGameComponent
 	protected override void LoadContent()
 	{
 		if(promoFont == null)
-			promoFont = Game.Content.Load<SpriteFont>(StringLookup.RawStringInject(-245419866));
+			promoFont = Game.Content.Load<SpriteFont>(StringLookup.Get(-245419866));
 		
 		base.LoadContent();
 	}
 	
 	public override void Update(GameTime gameTime)
 	{
-		if(checkOnlineHiscore && !MainGame.ScoreUploadingDisabled())
+		if(checkOnlineHiscore && !MainGame.IsTrial())
 		{
 			checkOnlineHiscore = false;
 			if(premiumPromoTimeout <= TimeSpan.Zero)
-				MainGame.SetIsPaused(true);
+				MainGame.SyncActiveGamer(true);
 		}
 		
 		DateTime now = DateTime.Now.ToUniversalTime();
 		if(ProgressRecord.DayOfYearOf(now) != lastPointCheckMinute && lastPointCheckMinute >= 0)
 		{
-			using(IsolatedStorageFile storage = MainGame.GetGlobalStorage())
+			using(IsolatedStorageFile storage = MainGame.GetStorage())
 			foreach(SignedInGamer q in Gamer.SignedInGamers)
 			{
 				if(q.Tag != null && q.Tag is ProgressRecord)
@@ -468,7 +468,7 @@ sealed class PresenceTracker : DrawableGameComponent
 				{
 					if(gamer.Tag is ProgressRecord && (gamer.Tag as ProgressRecord).IsActive)
 					{
-						using(IsolatedStorageFile storage = MainGame.GetGlobalStorage())
+						using(IsolatedStorageFile storage = MainGame.GetStorage())
 						using(IsolatedStorageFileStream file = storage.OpenFile(string.Format(GamerFileFormat, gamer.Gamertag), FileMode.Create))
 						using(BinaryWriter writer = new BinaryWriter(file))
 						{
@@ -566,7 +566,7 @@ sealed class PresenceTracker : DrawableGameComponent
 			float vis = t > 0.75f ? 4 * (1 - t) :
 					t > 0.1f ? 1 : 10 * t;
 
-			if(MainGame.ScoreUploadingDisabled())
+			if(MainGame.IsTrial())
 				vis *= 0.6f;
 			
 			Vector2 pos = promoFont.MeasureString(additions[i].Text) * 0.8f;
@@ -582,19 +582,19 @@ sealed class PresenceTracker : DrawableGameComponent
 		
 		int score = GetHighscore(id);
 		
-		using(IsolatedStorageFile file = MainGame.GetGlobalStorage())
+		using(IsolatedStorageFile file = MainGame.GetStorage())
 			who.Tag = new ProgressRecord(id, score, file);
 		
 		if((who.Tag as ProgressRecord).IsDirty)
 		{
-			additions.Add(new Message(id + StringLookup.RawStringInject(-245416765)));
+			additions.Add(new Message(id + StringLookup.Get(-245416765)));
 			if((who.Tag as ProgressRecord).HasStreak)
-				additions.Add(new Message(id + StringLookup.RawStringInject(-245416727)));
+				additions.Add(new Message(id + StringLookup.Get(-245416727)));
 		}
 		
 		QueueGamerStatus(who.PlayerIndex);
 		if((who.Tag as ProgressRecord).IsDirty || score < (who.Tag as ProgressRecord).Level)
-			Store.SetHighscore(0, new SaveSlot(id, (who.Tag as ProgressRecord).Level), localScoreManager);
+			Store.SaveToSlot(0, new SaveSlot(id, (who.Tag as ProgressRecord).Level), localScoreManager);
 	}
 	
 	sealed class Message
@@ -608,7 +608,7 @@ sealed class PresenceTracker : DrawableGameComponent
 		{
 			Text = text;
 			Index = nextIndex++;
-			MainGame.Instance.SoundEffects[StringLookup.RawStringInject(-245419760)].Play(0.25f, 0, 0);
+			MainGame.Instance.SoundEffects[StringLookup.Get(-245419760)].Play(0.25f, 0, 0);
 		}
 	}
 }

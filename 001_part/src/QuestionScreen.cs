@@ -38,7 +38,7 @@ sealed class QuestionScreen : GameScreen
     {
         SetTransitionOnTime(TimeSpan.FromMilliseconds(400));
         SetTransitionOffTime(TimeSpan.FromMilliseconds(400));
-        SetPopup(true); //pops up immediately
+        SetIsPopup(true); //pops up immediately
         if (NeedsRebuild)
             RebuildVisible();
         if (!visibleQuestions.ContainsKey(card))
@@ -65,7 +65,7 @@ sealed class QuestionScreen : GameScreen
 
     #region Question data
 
-    private static readonly Rectangle Bounds = new Rectangle(0, 0, MainGame.Instance.GetScreenWidth(), MainGame.Instance.GetScreenHeight());
+    private static readonly Rectangle Bounds = new Rectangle(0, 0, MainGame.Instance.GetWidth(), MainGame.Instance.GetHeight());
 
     public static bool NeedsRebuild = true;
     public static Dictionary<int, string[]> Questions = new Dictionary<int, string[]>();
@@ -151,13 +151,13 @@ sealed class QuestionScreen : GameScreen
         TimeSpan gestationalAge = MainGame.Instance.CurrentTime.TotalGameTime - startTime;
 
         if (gestationalAge.TotalSeconds < QuestionScreen.TimeLimit.TotalSeconds * 0.75 && this.skipsLeft > 0)
-            if (input.IsNewPress(Buttons.A, MainGame.Instance.ActivePlayer) || input.IsNewPress(Keys.A))
+            if (input.IsButtonPressed(Buttons.A, MainGame.Instance.ActivePlayer) || input.IsKeyPressed(Keys.A))
             {
                 startTime -= TimeSpan.FromSeconds(1.1);
                 --this.skipsLeft;
             }
 
-        if (input.IsNewPress(Buttons.X, MainGame.Instance.ActivePlayer) || input.IsNewPress(Keys.X))
+        if (input.IsButtonPressed(Buttons.X, MainGame.Instance.ActivePlayer) || input.IsKeyPressed(Keys.X))
         {
             TimeSpan age = MainGame.Instance.CurrentTime.TotalGameTime;
             if (age.TotalSeconds - startTime.TotalSeconds > QuestionScreen.TimeLimit.TotalSeconds * 0.5)
@@ -170,7 +170,7 @@ sealed class QuestionScreen : GameScreen
     /// <summary>
     /// Pops up the question and starts the timer once shown. Exits when the time is up.
     /// </summary>
-    public override void UpdateTimer(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+    public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
     {
         if (!otherScreenHasFocus && !coveredByOtherScreen)
         {
@@ -193,13 +193,13 @@ sealed class QuestionScreen : GameScreen
             }
         }
 
-        base.UpdateTimer(gameTime, otherScreenHasFocus, coveredByOtherScreen);
+        base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
     }
 
     /// <summary>
     /// Draws contents to screen (exclusively drawn as overlay.)
     /// </summary>
-    public override void DrawScreen(GameTime gameTime)
+    public override void Draw(GameTime gameTime)
     {
         if (GetTransitionAlpha() == 0) return;
 
@@ -207,7 +207,7 @@ sealed class QuestionScreen : GameScreen
         Color bg = Color.Black * ((1f - GetTransitionPosition()) / 3.0f);
 
         // Overlay
-        base.GetManager().DrawFade(GetTransitionAlpha() / 3);
+        base.GetDrawableMenu().DrawFadeOverlay(GetTransitionAlpha() / 3);
 
         Vector2 position = new Vector2(QuestionScreen.Bounds.Width / 2 - QuestionScreen.PanelTexture.Width / 2, QuestionScreen.Bounds.Height / 2 - QuestionScreen.PanelTexture.Height / 2);
         MainGame.Instance.GetSpriteBatch().Draw(QuestionScreen.PanelTexture, position, col);
@@ -264,7 +264,7 @@ sealed class QuestionScreen : GameScreen
 
         TextExtensions.DrawWrappedText(MainGame.Instance.GetSpriteBatch(), QuestionScreen.bodyFont, body, small, QuestionScreen.bodyOptions);
 
-        base.DrawScreen(gameTime);
+        base.Draw(gameTime);
     }
     #endregion
 
@@ -341,7 +341,7 @@ sealed class QuestionScreen : GameScreen
     {
         visibleQuestions.Clear();
         foreach (int i in Questions.Keys)
-            if (MainMenu2.PageStates[i] || MainGame.IsTrialMode())
+            if (MainMenu2.PageStates[i] || MainGame.IsTrial())
                 visibleQuestions.Add(i, Questions[i]);
         NeedsRebuild = false;
     }
@@ -354,7 +354,7 @@ sealed class QuestionScreen : GameScreen
         int inf = -1;
         string ct = null;
 
-        if (MainGame.IsTrialMode())
+        if (MainGame.IsTrial())
         {
             while (inf < 0 || inf == lastPicked || inf == previousPicked)
             {

@@ -21,8 +21,8 @@ class RenderContext : GameScreen {
 
     public RenderContext(string title) {
         SetMenuTitle(title);
-        cq(System.TimeSpan.FromSeconds(0.5));
-        cr(System.TimeSpan.FromSeconds(0.5));
+        SetTransitionOnTime(System.TimeSpan.FromSeconds(0.5));
+        SetTransitionOffTime(System.TimeSpan.FromSeconds(0.5));
     }
 
     public string GetMenuTitle() {
@@ -78,7 +78,7 @@ class RenderContext : GameScreen {
     }
 
     protected virtual void OnCancel() {
-        ct();
+        ExitScreen();
     }
 
     /// <summary>
@@ -94,21 +94,21 @@ class RenderContext : GameScreen {
 
         for (int index = 0; index < entries.Count; index++) {
             // An entry is highlighted only when cs() is true and its index matches.
-            bool isSelected = cs() && index == SelectedIndex;
+            bool isSelected = IsActive() && index == SelectedIndex;
 
             entries[index].Update(this, isSelected, gameTime);
         }
     }
 
-    public override void Draw7(GameTime gameTime) {
-        SpriteBatch spriteBatch = MainGame.Instance.xo();
+    public override void Draw(GameTime gameTime) {
+        SpriteBatch spriteBatch = MainGame.Instance.GetSpriteBatch();
         SpriteFont font = GetFont();
         Vector2 position = GetEntriesPosition();
         // Squaring eases the slide: wr() = 0.5 gives 0.25, which shifts entries 64 px left when
         // wt() is 0 and 128 px right otherwise.
-        float transitionOffset = wr() * wr();
+        float transitionOffset = GetTransitionPosition() * GetTransitionPosition();
 
-        if (wt() == 0) {
+        if (ScreenState() == 0) {
             position.X -= transitionOffset * 256;
         } else {
             position.X += transitionOffset * 512;
@@ -116,7 +116,7 @@ class RenderContext : GameScreen {
 
         for (int index = 0; index < entries.Count; index++) {
             IMenuItem entry = entries[index];
-            bool isSelected = cs() && index == SelectedIndex;
+            bool isSelected = IsActive() && index == SelectedIndex;
 
             entry.Draw(this, position, isSelected, gameTime);
             // Each entry advances the pen by its own height, so entries of mixed sizes stack
@@ -141,7 +141,7 @@ class RenderContext : GameScreen {
 
         // The shadow is drawn first, 4 px right and down, at a quarter alpha that fades as wr()
         // rises, so the real title covers it.
-        Color shadowColor = Color.Black * (0.25f * (1 - wr()));
+        Color shadowColor = Color.Black * (0.25f * (1 - GetTransitionPosition()));
         spriteBatch.DrawString(font, GetMenuTitle(), titlePosition + Vector2.One * 4f, shadowColor, 0,
             titleOrigin, titleScale, SpriteEffects.None, 0);
 
@@ -150,7 +150,7 @@ class RenderContext : GameScreen {
     }
 
     public virtual SpriteFont GetFont() {
-        return wu().GetFont();
+        return GetDrawableMenu().GetFont();
     }
 
     public virtual Vector2 GetTitleScale() {
@@ -162,7 +162,7 @@ class RenderContext : GameScreen {
     }
 
     public virtual Color GetTitleColor() {
-        return new Color(60, 60, 60, (int)ws());
+        return new Color(60, 60, 60, (int)GetTransitionAlpha());
     }
 
     public virtual Vector2 GetEntriesPosition() {

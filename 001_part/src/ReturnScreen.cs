@@ -18,8 +18,8 @@ sealed class ReturnScreen : MenuScreen {
     /// <summary>
     /// Index i describes ActivityKind i, so this order must match the enum order.
     /// </summary>
-    static readonly string[] categoryDescriptions = new string[] { StringLookup.DecodeString(-245418729), StringLookup.DecodeString(-245418273),
-        StringLookup.DecodeString(-245418351), StringLookup.DecodeString(-245418374), StringLookup.DecodeString(-245418440) };
+    static readonly string[] categoryDescriptions = new string[] { StringLookup.Get(-245418729), StringLookup.Get(-245418273),
+        StringLookup.Get(-245418351), StringLookup.Get(-245418374), StringLookup.Get(-245418440) };
 
     /// <summary>
     /// Built once on first refresh, so a label keeps the question count it had then.
@@ -27,7 +27,7 @@ sealed class ReturnScreen : MenuScreen {
     static readonly MenuItem[] categoryItems = new MenuItem[categoryDescriptions.Length];
     static readonly bool[] categoryEnabled = new bool[categoryDescriptions.Length];
 
-    public ReturnScreen(ToggleMenu menu) : base(StringLookup.DecodeString(-245418654)) {
+    public ReturnScreen(ToggleMenu menu) : base(StringLookup.Get(-245418654)) {
         toggleMenu = menu;
 
         RefreshEntries();
@@ -39,11 +39,11 @@ sealed class ReturnScreen : MenuScreen {
 
     public override void LoadContent() {
         if (uncheckedTexture == null) {
-            uncheckedTexture = MainGame.Instance.Content.Load<Texture2D>(StringLookup.DecodeString(-245417987));
+            uncheckedTexture = MainGame.Instance.Content.Load<Texture2D>(StringLookup.Get(-245417987));
         }
 
         if (checkedTexture == null) {
-            checkedTexture = MainGame.Instance.Content.Load<Texture2D>(StringLookup.DecodeString(-245418012));
+            checkedTexture = MainGame.Instance.Content.Load<Texture2D>(StringLookup.Get(-245418012));
         }
 
         base.LoadContent();
@@ -70,23 +70,23 @@ sealed class ReturnScreen : MenuScreen {
         }
     }
 
-    public override void Draw7(GameTime gameTime) {
-        base.Draw7(gameTime);
+    public override void Draw(GameTime gameTime) {
+        base.Draw(gameTime);
 
         // Same squared easing as the entries: wr() = 0.5 shifts the checkboxes 128 px left when
         // wt() is 0.
-        float transitionOffset = wr() * wr();
+        float transitionOffset = GetTransitionPosition() * GetTransitionPosition();
         // The -44, 11 offset puts each checkbox to the left of its label.
         Vector2 position = GetEntriesPosition() + new Vector2(-44, 11);
 
-        if (wt() == 0) {
+        if (ScreenState() == 0) {
             position.X -= transitionOffset * 512;
         } else {
             position.X += transitionOffset * 256;
         }
 
         for (int index = 0; index < categoryItems.Length; index++) {
-            MainGame.Instance.xo().Draw(categoryEnabled[index] ? checkedTexture : uncheckedTexture, position, Color.White * (1 - wr()));
+            MainGame.Instance.GetSpriteBatch().Draw(categoryEnabled[index] ? checkedTexture : uncheckedTexture, position, Color.White * (1 - GetTransitionPosition()));
 
             // Each row advances 4 px plus the scaled line spacing; with spacing 30 and scale 1,
             // that is 34 px per checkbox.
@@ -97,7 +97,7 @@ sealed class ReturnScreen : MenuScreen {
     void RefreshEntries() {
         for (int index = 0; index < categoryItems.Length; index++) {
             if (categoryItems[index] == null) {
-                categoryItems[index] = new MenuItem(((ActivityKind)index).ToString() + string.Format(StringLookup.DecodeString(-245418103), CountQuestions((ActivityKind)index)),
+                categoryItems[index] = new MenuItem(((ActivityKind)index).ToString() + string.Format(StringLookup.Get(-245418103), CountQuestions((ActivityKind)index)),
                     categoryDescriptions[index], MenuScreen.EntryFont, 1);
             }
 
@@ -149,18 +149,18 @@ sealed class ReturnScreen : MenuScreen {
             return true;
         }
 
-        if (category == StringLookup.DecodeString(-245418054)) {
+        if (category == StringLookup.Get(-245418054)) {
             return kind == ActivityKind.Activity;
-        } else if (category == StringLookup.DecodeString(-245418062)) {
+        } else if (category == StringLookup.Get(-245418062)) {
             return kind == ActivityKind.Attribute;
-        } else if (category == StringLookup.DecodeString(-245418070)) {
+        } else if (category == StringLookup.Get(-245418070)) {
             return kind == ActivityKind.Brainy;
-        } else if (category == StringLookup.DecodeString(-245418078)) {
+        } else if (category == StringLookup.Get(-245418078)) {
             return kind == ActivityKind.Special;
         } else {
             // A category string outside the four known ones throws, which stops counting,
             // refreshing and toggling.
-            throw new System.ArgumentException(StringLookup.DecodeString(-245418150));
+            throw new System.ArgumentException(StringLookup.Get(-245418150));
         }
     }
 

@@ -20,7 +20,7 @@ partial class RoundScreen : GameScreen
 	protected static readonly Vector2 NumberOffset = new Vector2(109, 7);
 	protected static readonly Vector2 LabelOffset = new Vector2(12, -3);
 	protected static readonly Vector2 MarkerOffset = new Vector2(12 + 144 + 10, 0);
-	protected static readonly Vector2 PanelPosition = new Vector2(MainGame.Instance.GetScreenWidth() - 240, 20);
+	protected static readonly Vector2 PanelPosition = new Vector2(MainGame.Instance.GetWidth() - 240, 20);
 	protected static readonly Vector2 ScoreOffset = new Vector2(110, 18);
 	protected static readonly Vector2 TotalOffset = new Vector2(108, 104);
 
@@ -57,12 +57,12 @@ partial class RoundScreen : GameScreen
 			SlotCount += roundNumber * 2;
 		SetDefaultDelay(SlotCount);
 		TimeSpan duration;
-		base.SetClosingTime(duration = TimeSpan.FromMilliseconds(150));
-		base.SetOpeningTime(duration);
+		base.SetTransitionOffTime(duration = TimeSpan.FromMilliseconds(150));
+		base.SetTransitionOnTime(duration);
 		SetRoundScores(new int[numTeams]);
 		TotalRounds = totalRounds;
 		SetStep(RoundStep.Intro);
-		MainGame.Instance.SetGameState(GameState2.Playing);
+		MainGame.Instance.SetState(GameState2.MainMenu);
 		RoundData = new Dictionary<int, string[]>(QuestionScreen.GetVisibleQuestions());
 
 		this.IsTeam1 = IsTeam1;
@@ -179,7 +179,7 @@ partial class RoundScreen : GameScreen
 			{
 				GetDrawableMenu().AddComponent(new MainMenuScreen());
 				MainGame.Instance.SoundEffects[StringLookup.Get(-245418634)].Play(0.4f, 0, 0);
-				Haptics.Rumble(MainGame.Instance.ActivePlayer);
+				Haptics.Pulse(MainGame.Instance.ActivePlayer);
 			}
 		}
 		WasPadMenuHeld = GPS.IsButtonDown(Buttons.Start);
@@ -198,7 +198,7 @@ partial class RoundScreen : GameScreen
 				bool ret = false;
 				if (ActiveChild == null)
 					ret = true;
-				else if (ActiveChild.GetOpenStatus() == GameState.TransitionOff)
+				else if (ActiveChild.ScreenState() == GameState.TransitionOff)
 				{
 					if (ActiveChild.GetType() == typeof(MessagePanel))
 						SetStep(RoundStep.PlayerIntro);
@@ -225,20 +225,20 @@ partial class RoundScreen : GameScreen
 			}
 			case RoundStep.Question:
 			{
-				if (ActiveChild.GetOpenStatus() == GameState.TransitionOff)
+				if (ActiveChild.ScreenState() == GameState.TransitionOff)
 				{
 					int question = QuestionScreen.PickRandomQuestion();
 					ActiveChild = new QuestionScreen(question, CurrentIndex());
 					GetDrawableMenu().AddComponent(ActiveChild);
 					SetStep(RoundStep.Announce);
-					try { MainGame.Instance.GetPlatformDependants().NotifyEndOfRound(false, QuestionScreen.GetVisibleQuestions()[question][0].StartsWith("WORST")); } catch { }
+					try { MainGame.Instance.GetTracker().QueueJoinMessages(false, QuestionScreen.GetVisibleQuestions()[question][0].StartsWith("WORST")); } catch { }
 					QuestionScreen.GetVisibleQuestions().Remove(question);
 				}
 				break;
 			}
 			case RoundStep.Announce:
 			{
-				if (ActiveChild.GetOpenStatus() == GameState.TransitionOff)
+				if (ActiveChild.ScreenState() == GameState.TransitionOff)
 				{
 					string title = RankTitle;
 					string icon = StringLookup.Get(-245422356);
@@ -255,7 +255,7 @@ partial class RoundScreen : GameScreen
 			}
 			case RoundStep.Play:
 			{
-				if (ActiveChild.GetOpenStatus() == GameState.TransitionOff)
+				if (ActiveChild.ScreenState() == GameState.TransitionOff)
 				{
 					if (IsExtraRounds())
 					{
@@ -276,7 +276,7 @@ partial class RoundScreen : GameScreen
 			}
 			case RoundStep.Score:
 			{
-				if (ActiveChild.GetOpenStatus() == GameState.TransitionOff)
+				if (ActiveChild.ScreenState() == GameState.TransitionOff)
 				{
 					int score = ActiveChild.GetType() == typeof(GameplayScreen)
 						? (ActiveChild as GameplayScreen).GetScore()
@@ -284,13 +284,13 @@ partial class RoundScreen : GameScreen
 					ActiveChild = new ScoreNotice(this, score);
 					GetDrawableMenu().AddComponent(ActiveChild);
 					SetStep(RoundStep.NextTurn);
-					try { MainGame.Instance.GetPlatformDependants().NotifyRoundScore(score); } catch { }
+					try { MainGame.Instance.GetTracker().QueueSlotMessages(score); } catch { }
 				}
 				break;
 			}
 			case RoundStep.NextTurn:
 			{
-				if (ActiveChild.GetOpenStatus() != GameState.TransitionOff)
+				if (ActiveChild.ScreenState() != GameState.TransitionOff)
 					break;
 
 				SetCurrentIndex(CurrentIndex() + 1);
@@ -318,7 +318,7 @@ partial class RoundScreen : GameScreen
 			}
 			case RoundStep.BonusIntro:
 			{
-				if (ActiveChild.GetOpenStatus() == GameState.TransitionOff)
+				if (ActiveChild.ScreenState() == GameState.TransitionOff)
 				{
 					SetStep(RoundStep.Announce);
 					ActiveChild = new MessagePanel(StringLookup.Get(-245422406) + CurrentRoundNumber() + StringLookup.Get(-245422412));
@@ -328,7 +328,7 @@ partial class RoundScreen : GameScreen
 			}
 			case RoundStep.Results:
 			{
-				if (ActiveChild.GetOpenStatus() != GameState.TransitionOff)
+				if (ActiveChild.ScreenState() != GameState.TransitionOff)
 					break;
 				if (ActiveChild.GetType() == typeof(OptionsPanel))
 				{
@@ -386,7 +386,7 @@ partial class RoundScreen : GameScreen
 
 		ActiveChild = new OptionsPanel(winners, lines);
 		GetDrawableMenu().AddComponent(ActiveChild);
-		try { MainGame.Instance.GetPlatformDependants().NotifyGameOver(TotalRounds, scores); } catch { }
+		try { MainGame.Instance.GetTracker().QueueScoreMessages(TotalRounds, scores); } catch { }
 	}
 
 	protected static string ScoreRank(int score)

@@ -5,8 +5,8 @@ using Microsoft.Xna.Framework.Media;
 
 internal sealed class ScoreNotice : ErrorState
 {
-    public static readonly String TitleFormat = StringLookup.wg(-245425374);
-    public static readonly String SubtitleFormat = StringLookup.wg(-245431093);
+    public static readonly String TitleFormat = StringLookup.Get(-245425374);
+    public static readonly String SubtitleFormat = StringLookup.Get(-245431093);
     private readonly String previousScoreText;
     private readonly String gainedScoreText;
     private readonly String totalScoreText;
@@ -22,15 +22,15 @@ internal sealed class ScoreNotice : ErrorState
 
     public ScoreNotice(RoundScreen round, int points) : base(String.Format(ScoreNotice.TitleFormat, round.CurrentRoundNumber().ToString()),
         String.Format(ScoreNotice.SubtitleFormat, round.CurrentRoundNumber().ToString(), (((round.CurrentIndex() + 1) % round.RoundScores().Length) + 1).ToString())
-        , StringLookup.wg(-245425345))
+        , StringLookup.Get(-245425345))
     {
-        this.previousScoreText = StringLookup.wg(-245425301) + String.Format(StringLookup.wg(-245425312), round.RoundScores()[round.CurrentIndex()]);
-        this.gainedScoreText = StringLookup.wg(-245425301) + String.Format(StringLookup.wg(-245425312), points);
+        this.previousScoreText = StringLookup.Get(-245425301) + String.Format(StringLookup.Get(-245425312), round.RoundScores()[round.CurrentIndex()]);
+        this.gainedScoreText = StringLookup.Get(-245425301) + String.Format(StringLookup.Get(-245425312), points);
 
         round.RoundScores()[round.CurrentIndex()] += points;
         if (round.RoundScores()[round.CurrentIndex()] > 9999) { round.RoundScores()[round.CurrentIndex()] = 9999; }
 
-        this.totalScoreText = StringLookup.wg(-245425301) + String.Format(StringLookup.wg(-245425312), round.RoundScores()[round.CurrentIndex()]);
+        this.totalScoreText = StringLookup.Get(-245425301) + String.Format(StringLookup.Get(-245425312), round.RoundScores()[round.CurrentIndex()]);
 
         try
         { // No music
@@ -43,7 +43,7 @@ internal sealed class ScoreNotice : ErrorState
     {
         if (font == null)
         {
-            font = MainGame.Instance.Content.Load<SpriteFont>(StringLookup.wg(-245417722));
+            font = MainGame.Instance.Content.Load<SpriteFont>(StringLookup.Get(-245417722));
         }
 
         base.LoadContent();
@@ -53,15 +53,15 @@ internal sealed class ScoreNotice : ErrorState
     {
         base.Draw(gameTime);
 
-        Color textColor = Color.Black * (1f - wr());
-        Color highlightColor = MainGame.Instance.AlertColor * (1f - wr());
-        Vector2 position = MainGame.Instance.xt() + ScoreNotice.TextOffset + GetAnchorOffset();
+        Color textColor = Color.Black * (1f - GetTransitionPosition());
+        Color highlightColor = MainGame.Instance.AlertColor * (1f - GetTransitionPosition());
+        Vector2 position = MainGame.Instance.GetCenter() + ScoreNotice.TextOffset + GetAnchorOffset();
 
-        MainGame.Instance.xo().DrawString(font, previousScoreText, position, textColor);
+        MainGame.Instance.GetSpriteBatch().DrawString(font, previousScoreText, position, textColor);
         position += ScoreNotice.FirstLineSpacing;
-        MainGame.Instance.xo().DrawString(font, gainedScoreText, position, textColor);
+        MainGame.Instance.GetSpriteBatch().DrawString(font, gainedScoreText, position, textColor);
         position += ScoreNotice.SecondLineSpacing;
-        MainGame.Instance.xo().DrawString(font, totalScoreText, position, highlightColor);
+        MainGame.Instance.GetSpriteBatch().DrawString(font, totalScoreText, position, highlightColor);
     }
 
     protected override Vector2 GetAnchorOffset() { return Vector2.UnitX * 200f; }

@@ -89,6 +89,11 @@ public static class TextExtensions
         public Color Color { get; private set; }
         public int VerticalDistance { get; private set; }
         public static readonly TextOptions Default = new TextOptions();
+
+        public void SetColor(Color color)
+        {
+            Color = color;
+        }
     };
     #endregion
 }

@@ -7,13 +7,13 @@ sealed class TitleScreen : GameScreen
 	public TitleScreen()
 	{
 		if (IsFirstRun)
-			FadeIntoDuration = TimeSpan.FromSeconds(8);
+			SetTransitionOnTime(TimeSpan.FromSeconds(8));
 		else
-			FadeIntoDuration = TimeSpan.FromMilliseconds(500);
+			SetTransitionOnTime(TimeSpan.FromMilliseconds(500));
 		IsFirstRun = false;
-		FadeOutDuration = TimeSpan.FromMilliseconds(500);
+		SetTransitionOffTime(TimeSpan.FromMilliseconds(500));
 
-		MainGame.Instance.ScreenMode = GameState2.Move;
+		MainGame.Instance.SetState(GameState2.GameMenu);
 	}
 
 	public static bool IsFirstRun = true;
@@ -37,12 +37,12 @@ sealed class TitleScreen : GameScreen
 	
 	public override void HandleInput(InputState input)
 	{
-		if (State == GameState.Active)
+		if (ScreenState() == GameState.Active)
 		{
 			int player = -1;
 			for (int i = 0; i < 4; i++)
 			{
-				if (input.IsNewPress((PlayerIndex)i))
+				if (input.IsSelectPressed((PlayerIndex)i))
 				{
 					player = i;
 					break;
@@ -57,25 +57,25 @@ sealed class TitleScreen : GameScreen
 				Haptics.Pulse(MainGame.Instance.ActivePlayer);
 				
 				ExitScreen();
-				ScreenManager.AddScreen(new MatchScreen());
+				GetDrawableMenu().AddComponent(new MatchScreen());
 			}
 		}
 
 		base.HandleInput(input);
 	}
 
-	public override void Draw4(GameTime gameTime)
+	public override void Draw(GameTime gameTime)
 	{
-		byte alpha = Alpha;
-		if (State == GameState.TransitionOn)
+		byte alpha = GetTransitionAlpha();
+		if (ScreenState() == GameState.TransitionOn)
 		{
-			if (alphaage > FadeOutDuration)
+			if (GetTransitionOnTime() > GetTransitionOffTime())
 			{
-				TimeSpan stuff = alphaage;
-				if (stuff.TotalSeconds * Transitioning > FadeOutDuration.TotalSeconds)
+				TimeSpan stuff = GetTransitionOnTime();
+				if (stuff.TotalSeconds * GetTransitionPosition() > GetTransitionOffTime().TotalSeconds)
 					alpha = 0;
 				else
-					alpha = (byte)(0x100 * (1.0 - ((alphaage.TotalSeconds * Transitioning) / FadeOutDuration.TotalSeconds)));
+					alpha = (byte)(0x100 * (1.0 - ((GetTransitionOnTime().TotalSeconds * GetTransitionPosition()) / GetTransitionOffTime().TotalSeconds)));
 			}
 		}
 
@@ -83,24 +83,24 @@ sealed class TitleScreen : GameScreen
 		Color outlinecolor = Color.Black * (alpha / 255.0f);
 		Color indented = new Color(75, 75, 75) * (alpha / 255.0f);
 
-		Vector2 zero = (MainGame.Instance.ScreenCenter - new Vector2((QuestionScreen.PanelTexture.Width / 2), (QuestionScreen.PanelTexture.Height / 2)));
+		Vector2 zero = (MainGame.Instance.GetCenter() - new Vector2((QuestionScreen.PanelTexture.Width / 2), (QuestionScreen.PanelTexture.Height / 2)));
 
 		Vector2 fadeout = Vector2.Zero;
-		if (State == GameState.TransitionOff)
-			fadeout = Vector2.UnitY * Transitioning * 600.0f;
+		if (ScreenState() == GameState.TransitionOff)
+			fadeout = Vector2.UnitY * GetTransitionPosition() * 600.0f;
 
-		MainGame.Instance.SpriteBatch.Draw(QuestionScreen.PanelTexture, zero + fadeout, color);
+		MainGame.Instance.GetSpriteBatch().Draw(QuestionScreen.PanelTexture, zero + fadeout, color);
 
-		MainGame.Instance.SpriteBatch.Draw(Back, zero + fadeout, outlinecolor);
+		MainGame.Instance.GetSpriteBatch().Draw(Back, zero + fadeout, outlinecolor);
 
-		SpriteFont font = ErrorState.NormalFont;
-		MainGame.Instance.SpriteBatch.DrawString(font, "微短裙", M1 + fadeout, indented, 0, Vector2.Zero, 0.76f, SpriteEffects.None, 0);
-		MainGame.Instance.SpriteBatch.DrawString(font, "破工具", M2 + fadeout, indented * 0.8f, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
-		MainGame.Instance.SpriteBatch.DrawString(font, "光猪头", M3 + fadeout, indented * 0.9f, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
+		SpriteFont font = ErrorState.DefaultFont;
+		MainGame.Instance.GetSpriteBatch().DrawString(font, "微短裙", M1 + fadeout, indented, 0, Vector2.Zero, 0.76f, SpriteEffects.None, 0);
+		MainGame.Instance.GetSpriteBatch().DrawString(font, "破工具", M2 + fadeout, indented * 0.8f, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
+		MainGame.Instance.GetSpriteBatch().DrawString(font, "光猪头", M3 + fadeout, indented * 0.9f, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
 
 		Vector2 PressText = 0.625f * new Vector2(1, ((double)gameTime.TotalGameTime.Seconds) % 6 == 0 ? Math.Abs(gameTime.TotalGameTime.Milliseconds - 500) / 500.0f : 1);
-		MainGame.Instance.SpriteBatch.DrawString(Title, "Press A", MainGame.Instance.ScreenCenter + new Vector2(-20, 205) + fadeout, indented, 0, Title.MeasureString("Press A") / 2, PressText, SpriteEffects.None, 0);
+		MainGame.Instance.GetSpriteBatch().DrawString(Title, "Press A", MainGame.Instance.GetCenter() + new Vector2(-20, 205) + fadeout, indented, 0, Title.MeasureString("Press A") / 2, PressText, SpriteEffects.None, 0);
 
-		base.Draw4(gameTime);
+		base.Draw(gameTime);
 	}
 }

@@ -24,28 +24,28 @@ sealed partial class ToggleMenu : MenuScreen
 		}
 		foreach (int index in QuestionScreen.Questions.Keys)
 		{
-			MenuItems().Add(new ToggleItem(index));
+			GetEntries().Add(new ToggleItem(index));
 		}
 	}
 
-	protected override bool AllowsCancel
+	protected override bool ShouldPlayConfirmSound()
 	{
-		get { return false; }
+		return false;
 	}
 
-	public override Vector2 ItemOffset
+	public override Vector2 GetTitlePosition()
 	{
-		get { return base.ItemOffset + new Vector2(0f, -133f); }
+		return base.GetTitlePosition() + new Vector2(0f, -133f);
 	}
 
-	public override Vector2 TitleOffset
+	public override Vector2 GetEntriesPosition()
 	{
-		get { return base.TitleOffset + new Vector2(-146f, -95f); }
+		return base.GetEntriesPosition() + new Vector2(-146f, -95f);
 	}
 
 	public bool GetEnabled(int index)
 	{
-		foreach (ToggleItem item in MenuItems())
+		foreach (ToggleItem item in GetEntries())
 		{
 			if (item.Index == index)
 			{
@@ -57,7 +57,7 @@ sealed partial class ToggleMenu : MenuScreen
 
 	public void SetEnabled(int index, bool enabled)
 	{
-		foreach (ToggleItem item in MenuItems())
+		foreach (ToggleItem item in GetEntries())
 		{
 			if (item.Index == index)
 			{
@@ -70,62 +70,62 @@ sealed partial class ToggleMenu : MenuScreen
 
 	protected override void OnSelectEntry(int index)
 	{
-		ToggleItem item = MenuItems()[index] as ToggleItem;
+		ToggleItem item = GetEntries()[index] as ToggleItem;
 		item.Enabled = !item.Enabled;
 		MainGame.Instance.SoundEffects[StringLookup.Get(-245418180)].Play(0.5f, 0f, 0f);
 		base.OnSelectEntry(index);
 	}
 
-	public override void Update(InputState input)
+	public override void HandleInput(InputState input)
 	{
-		if (input.IsNewPress(Buttons.X) || input.IsNewPress(Keys.X))
+		if (input.IsButtonPressed(Buttons.X) || input.IsKeyPressed(Keys.X))
 		{
-			ScreenManager().AddScreen(new ReturnScreen(this));
+			GetDrawableMenu().AddComponent(new ReturnScreen(this));
 			return;
 		}
 
 		int direction = 0;
 		if (scrollOffset == 0)
 		{
-			if (input.IsNewPress(Buttons.LeftThumbstickLeft) || input.IsNewPress(Keys.Left) || input.IsNewPress(Buttons.DPadLeft))
+			if (input.IsButtonPressed(Buttons.LeftThumbstickLeft) || input.IsKeyPressed(Keys.Left) || input.IsButtonPressed(Buttons.DPadLeft))
 			{
 				direction--;
 			}
-			if (input.IsNewPress(Buttons.LeftThumbstickRight) || input.IsNewPress(Keys.Right) || input.IsNewPress(Buttons.DPadRight))
+			if (input.IsButtonPressed(Buttons.LeftThumbstickRight) || input.IsKeyPressed(Keys.Right) || input.IsButtonPressed(Buttons.DPadRight))
 			{
 				direction++;
 			}
 			if (direction > 0)
 			{
-				selectedEntry += 12;
+				SelectedIndex += 12;
 			}
 			if (direction < 0)
 			{
-				selectedEntry -= 12;
+				SelectedIndex -= 12;
 			}
-			if (selectedEntry >= MenuItems().Count || selectedEntry < 0)
+			if (SelectedIndex >= GetEntries().Count || SelectedIndex < 0)
 			{
 				direction = 0;
-				selectedEntry += selectedEntry < 0 ? 12 : -12;
+				SelectedIndex += SelectedIndex < 0 ? 12 : -12;
 			}
 		}
 
-		if (direction != 0 && SoundsEnabled)
+		if (direction != 0 && CanPlayNavigationSound())
 		{
 			MainGame.Instance.SoundEffects[StringLookup.Get(-245418180)].Play(0.5f, 0f, 0f);
 		}
 
-		int page = selectedEntry / 12;
+		int page = SelectedIndex / 12;
 		if (direction == 0)
 		{
-			base.Update(input);
-			direction = selectedEntry / 12 - page;
+			base.HandleInput(input);
+			direction = SelectedIndex / 12 - page;
 		}
 
 		if (direction != 0)
 		{
-			page = selectedEntry / 12;
-			int pageCount = MenuItems().Count / 12;
+			page = SelectedIndex / 12;
+			int pageCount = GetEntries().Count / 12;
 			if (page > 1 && page + 1 < pageCount || (page == 1 && direction < 0 || page + 1 == pageCount && direction > 0))
 			{
 				scrollOffset = direction * 390;
@@ -133,14 +133,14 @@ sealed partial class ToggleMenu : MenuScreen
 		}
 	}
 
-	protected override void OnEnter()
+	public override void LoadContent()
 	{
 	}
 
 	protected override void OnCancel()
 	{
 		bool anyEnabled = false;
-		foreach (ToggleItem item in MenuItems())
+		foreach (ToggleItem item in GetEntries())
 		{
 			if (item.Enabled)
 			{
@@ -150,12 +150,12 @@ sealed partial class ToggleMenu : MenuScreen
 
 		if (!anyEnabled)
 		{
-			ScreenManager().AddScreen(new MessagePanel(StringLookup.Get(-245418200)));
+			GetDrawableMenu().AddComponent(new MessagePanel(StringLookup.Get(-245418200)));
 			return;
 		}
 
 		bool changed = false;
-		foreach (ToggleItem item in MenuItems())
+		foreach (ToggleItem item in GetEntries())
 		{
 			if (item.Enabled != item.InitialValue)
 			{
@@ -168,34 +168,34 @@ sealed partial class ToggleMenu : MenuScreen
 		base.OnCancel();
 	}
 
-	public override void Draw5(GameTime gameTime)
+	public override void Draw(GameTime gameTime)
 	{
-		float transitionOffset = TransitionPosition() * TransitionPosition();
+		float transitionOffset = GetTransitionPosition() * GetTransitionPosition();
 		SpriteBatch spriteBatch = MainGame.Instance.GetSpriteBatch();
 
-		Color panelColor = Color.White * (1f - TransitionPosition());
+		Color panelColor = Color.White * (1f - GetTransitionPosition());
 		Vector2 panelOrigin = new Vector2(QuestionScreen.PanelTexture.Width, QuestionScreen.PanelTexture.Height) / 2f;
-		spriteBatch.Draw(QuestionScreen.PanelTexture, position, null, panelColor, 0f, panelOrigin, 1.165f, SpriteEffects.None, 0f);
+		spriteBatch.Draw(QuestionScreen.PanelTexture, Origin, null, panelColor, 0f, panelOrigin, 1.165f, SpriteEffects.None, 0f);
 
-		Vector2 titlePosition = ItemOffset;
-		Vector2 titleOrigin = TitleFont.MeasureString(Title()) / 2f;
-		Color titleColor = TitleColor();
+		Vector2 titlePosition = GetTitlePosition();
+		Vector2 titleOrigin = TitleFont.MeasureString(GetMenuTitle()) / 2f;
+		Color titleColor = GetTitleColor();
 		Vector2 titleScale = Vector2.One;
 		if (gameTime.TotalGameTime.Seconds % 5 == 0)
 		{
 			titleScale.Y *= Math.Abs(gameTime.TotalGameTime.Milliseconds - 500) / 500f;
 		}
-		titlePosition.Y -= transitionOffset * 1.2f * ItemOffset.Y;
+		titlePosition.Y -= transitionOffset * 1.2f * GetTitlePosition().Y;
 
-		Color shadowColor = Color.Black * (1f - TransitionPosition());
-		spriteBatch.DrawString(TitleFont, Title(), titlePosition + Vector2.One * 4f, shadowColor * 0.25f, 0f, titleOrigin, titleScale, SpriteEffects.None, 0f);
-		spriteBatch.DrawString(TitleFont, Title(), titlePosition, titleColor, 0f, titleOrigin, titleScale, SpriteEffects.None, 0f);
-		spriteBatch.DrawString(ItemFont, StringLookup.Get(-245419837), titlePosition + new Vector2(-440f + (1f - titleScale.Y) * 30f, 40f), shadowColor);
+		Color shadowColor = Color.Black * (1f - GetTransitionPosition());
+		spriteBatch.DrawString(TitleFont, GetMenuTitle(), titlePosition + Vector2.One * 4f, shadowColor * 0.25f, 0f, titleOrigin, titleScale, SpriteEffects.None, 0f);
+		spriteBatch.DrawString(TitleFont, GetMenuTitle(), titlePosition, titleColor, 0f, titleOrigin, titleScale, SpriteEffects.None, 0f);
+		spriteBatch.DrawString(MenuScreen.EntryFont, StringLookup.Get(-245419837), titlePosition + new Vector2(-440f + (1f - titleScale.Y) * 30f, 40f), shadowColor);
 
-		Vector2 itemPosition = TitleOffset;
-		int count = MenuItems().Count;
+		Vector2 itemPosition = GetEntriesPosition();
+		int count = GetEntries().Count;
 		int pageCount = count / 12 + (count % 12 == 0 ? 0 : 1);
-		int page = selectedEntry / 12;
+		int page = SelectedIndex / 12;
 		itemPosition.X -= 390f * (page <= 1 ? 0f : MathHelper.Min(page - 1, pageCount - 3));
 
 		if (scrollOffset != 0)
@@ -229,22 +229,22 @@ sealed partial class ToggleMenu : MenuScreen
 			itemPosition.X += transitionOffset * 512f;
 		}
 
-		for (int i = 0; i < MenuItems().Count; i++)
+		for (int i = 0; i < GetEntries().Count; i++)
 		{
 			if (i > 0 && i % 12 == 0)
 			{
-				itemPosition = new Vector2(itemPosition.X + 390f, TitleOffset.Y);
+				itemPosition = new Vector2(itemPosition.X + 390f, GetEntriesPosition().Y);
 			}
 
-			bool isSelected = IsActive() && i == selectedEntry;
-			if (ScreenState() == GameState.TransitionOn || itemPosition.X >= TitleOffset.X)
+			bool isSelected = IsActive() && i == SelectedIndex;
+			if (ScreenState() == GameState.TransitionOn || itemPosition.X >= GetEntriesPosition().X)
 			{
 				if (itemPosition.X < 880f)
 				{
-					MenuItems()[i].Draw6(this, itemPosition, isSelected, gameTime);
+					GetEntries()[i].Draw(this, itemPosition, isSelected, gameTime);
 				}
 			}
-			itemPosition.Y += MenuItems()[i].MeasureHeight(this);
+			itemPosition.Y += GetEntries()[i].GetHeight(this);
 		}
 	}
 
@@ -262,7 +262,7 @@ sealed partial class ToggleMenu : MenuScreen
 
 
 		public ToggleItem(int index)
-			: base(WrapText(QuestionScreen.Questions[index][0], MenuScreen.ItemFont, 0.91f, 350), string.Empty, MenuScreen.ItemFont, 0.9f)
+			: base(WrapText(QuestionScreen.Questions[index][0], MenuScreen.EntryFont, 0.91f, 350), string.Empty, MenuScreen.EntryFont, 0.9f)
 		{
 			Index = index;
 			InitialValue = Enabled = MainMenu2.PageStates[Index];

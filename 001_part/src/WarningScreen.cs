@@ -13,6 +13,11 @@ sealed class WarningScreen : ErrorState
 
 	TimeSpan m_tsWaiting;
 
+	public WarningScreen()
+		: base(_LINE1, _LINE2 + "\n" + _LINE3 + "\n" + _LINE4, null)
+	{
+	}
+
 	public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
 	{
 		if (ContinueBlock)
@@ -32,11 +37,11 @@ sealed class WarningScreen : ErrorState
 	{
 		bool hadpressed = false;
 
-		if (State == GameState.Active)
+		if (ScreenState() == GameState.Active)
 		{
 			for (int i = 0; i < 4; i++)
 			{
-				if (input.IsNewPress(Buttons.A, (PlayerIndex)i) || input.IsNewPress(Keys.A, (PlayerIndex)i))
+				if (input.IsButtonPressed(Buttons.A, (PlayerIndex)i) || input.IsKeyPressed(Keys.A, (PlayerIndex)i))
 				{
 					MainGame.Instance.SoundEffects[SoundBankEntries.SoundBankPong1].Play(0.8f, 0, 0);
 					MainGame.Instance.ActivePlayer = (PlayerIndex)i;

@@ -17,15 +17,18 @@ public static class GameThread
     static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
     static readonly FieldInfo keysField = typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic);
 
+    static readonly Thread thread;
+
     static GameThread()
     {
-        var thread = new Thread(() => { foreach (Action a in work.GetConsumingEnumerable()) a(); });
+        thread = new Thread(() => { foreach (Action a in work.GetConsumingEnumerable()) a(); });
         thread.IsBackground = true;
         thread.Start();
     }
 
     public static T Run<T>(Func<T> f)
     {
+        if (Thread.CurrentThread == thread) return f();
         T result = default(T);
         Exception error = null;
         using (var done = new ManualResetEventSlim())

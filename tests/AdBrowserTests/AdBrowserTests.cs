@@ -1,10 +1,7 @@
-extern alias AdBrowser;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
-using Game1 = AdBrowser::UnalliedAdComponent.Game1;
-using UnAdComp = AdBrowser::UnalliedAdComponent.UnAdComp;
-using DisplayState = AdBrowser::UnalliedAdComponent.DisplayState;
+using UnalliedAdComponent;
 
 public class AdBrowserTests
 {

@@ -1,0 +1,9 @@
+/// <summary>
+/// The three rows MainGame draws behind the main menu, one texture each (rowTextures).
+/// </summary>
+internal enum am
+{
+	Top = 0,
+	Middle = 1,
+	Bottom = 2
+}

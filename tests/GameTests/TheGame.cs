@@ -1,0 +1,73 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+
+/// <summary>
+/// The one MainGame of the test run, started as Launcher starts it, in the directory the game
+/// runs from, with its window taken as the active one.
+/// </summary>
+public static class TheGame
+{
+    static MainGame game;
+
+    public static MainGame Game
+    {
+        get
+        {
+            if (game == null)
+            {
+                Environment.CurrentDirectory = AppContext.BaseDirectory;
+                game = GameThread.Run(() => new MainGame());
+                GameThread.Frames(game, 1);
+                object platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game);
+                platform.GetType().GetProperty("IsActive").SetValue(platform, true);
+            }
+            return game;
+        }
+    }
+
+    public static ComponentHost Host => Game.Components.OfType<ComponentHost>().Single();
+
+    public static GameScreen[] Screens => GameThread.Run(() => Host.GetComponents());
+
+    public static T Top<T>() where T : GameScreen => Screens.OfType<T>().LastOrDefault();
+
+    public static void Frames(int count) { GameThread.Frames(Game, count); }
+
+    public static void Press(Keys key) { GameThread.Press(Game, key); }
+
+    /// <summary>
+    /// Runs frames until the condition holds, at most the given seconds of game time.
+    /// </summary>
+    public static bool Until(Func<bool> condition, double seconds = 20)
+    {
+        MainGame g = Game;
+        return GameThread.Run(() =>
+        {
+            for (int frame = 0; !condition(); frame++)
+            {
+                if (frame > seconds * 60) return false;
+                g.RunOneFrame();
+            }
+            return true;
+        });
+    }
+
+    /// <summary>
+    /// Starts the game if need be and brings it to the main menu with nothing above it.
+    /// </summary>
+    internal static MatchScreen MainMenu()
+    {
+        MainGame g = Game;
+        Until(() => Host.GetComponents().Any(s => s is TitleScreen && s.ScreenState() == GameState.Active) || Host.GetComponents().Any(s => s is MatchScreen));
+        if (Top<MatchScreen>() == null)
+            Press(Keys.Enter);
+        Until(() => Host.GetComponents().Length > 0 && Host.GetComponents().Last() is MatchScreen && Host.GetComponents().Last().ScreenState() == GameState.Active || Host.GetComponents().Last() is LevelMenu);
+        foreach (GameScreen s in Screens.Where(s => !(s is MatchScreen)))
+            GameThread.Run(() => Host.RemoveComponent(s));
+        Until(() => Top<MatchScreen>().ScreenState() == GameState.Active);
+        return Top<MatchScreen>();
+    }
+}
