@@ -28,6 +28,14 @@ public static class TheGame
         }
     }
 
+    /// <summary>
+    /// Sets the Guide stand-in to paid (or back to trial): done by test code alone.
+    /// </summary>
+    public static void Paid(bool paid)
+    {
+        typeof(Microsoft.Xna.Framework.GamerServices.Guide).GetProperty("IsTrialMode").SetValue(null, !paid);
+    }
+
     public static ComponentHost Host => Game.Components.OfType<ComponentHost>().Single();
 
     public static GameScreen[] Screens => GameThread.Run(() => Host.GetComponents());
@@ -56,17 +64,26 @@ public static class TheGame
     }
 
     /// <summary>
+    /// Whether start-up went from the opening through the title screen, where Enter opened the main menu.
+    /// </summary>
+    public static bool StartedThroughTitle;
+
+    /// <summary>
     /// Starts the game if need be and brings it to the main menu with nothing above it.
     /// </summary>
     internal static MatchScreen MainMenu()
     {
         MainGame g = Game;
-        Until(() => Host.GetComponents().Any(s => s is TitleScreen && s.ScreenState() == GameState.Active) || Host.GetComponents().Any(s => s is MatchScreen));
-        if (Top<MatchScreen>() == null)
+        if (Screens.Length == 0 || Screens.Any(s => s is TitleScreen))
+        {
+            bool title = Until(() => Screens.Any(s => s is TitleScreen && s.ScreenState() == GameState.Active)) && g.GetState() == GameState2.GameMenu;
             Press(Keys.Enter);
-        Until(() => Host.GetComponents().Length > 0 && Host.GetComponents().Last() is MatchScreen && Host.GetComponents().Last().ScreenState() == GameState.Active || Host.GetComponents().Last() is LevelMenu);
+            StartedThroughTitle = title && Until(() => Top<MatchScreen>() != null) && g.GetState() == GameState2.MainMenu;
+        }
         foreach (GameScreen s in Screens.Where(s => !(s is MatchScreen)))
             GameThread.Run(() => Host.RemoveComponent(s));
+        if (Top<MatchScreen>() == null)
+            GameThread.Run(() => Host.AddComponent(new MatchScreen()));
         Until(() => Top<MatchScreen>().ScreenState() == GameState.Active);
         return Top<MatchScreen>();
     }
