@@ -25,7 +25,7 @@ sealed class WrappedTextGame : Game
             else
             {
                 prev += 100;
-                Msg = Msg.Insert(prev++, "-");
+                Msg = Msg.Insert(prev++, "-\n");
             }
         }
 

@@ -51,6 +51,9 @@ public static class GameThread
     {
         Run(() => {
             var keys = (List<Keys>)keysField.GetValue(null);
-            keys.Add(key); game.RunOneFrame(); keys.Remove(key); game.RunOneFrame(); });
+            keys.Add(key);
+            try { game.RunOneFrame(); } finally { keys.Remove(key); }
+            game.RunOneFrame();
+        });
     }
 }

@@ -69,7 +69,7 @@ public static class TheGame
     public static bool StartedThroughTitle;
 
     /// <summary>
-    /// Starts the game if need be and brings it to the main menu with nothing above it.
+    /// Starts the game if need be and brings it to a new main menu with nothing above it.
     /// </summary>
     internal static MatchScreen MainMenu()
     {
@@ -80,11 +80,14 @@ public static class TheGame
             Press(Keys.Enter);
             StartedThroughTitle = title && Until(() => Top<MatchScreen>() != null) && g.GetState() == GameState2.MainMenu;
         }
+        // A new menu each time, with its first entry selected.
+        foreach (GameScreen s in Screens)
+            GameThread.Run(() => Host.RemoveComponent(s));
+        GameThread.Run(() => Host.AddComponent(new MatchScreen()));
+        Until(() => Top<MatchScreen>().ScreenState() == GameState.Active);
+        // In trial the menu opens help over itself on its first update.
         foreach (GameScreen s in Screens.Where(s => !(s is MatchScreen)))
             GameThread.Run(() => Host.RemoveComponent(s));
-        if (Top<MatchScreen>() == null)
-            GameThread.Run(() => Host.AddComponent(new MatchScreen()));
-        Until(() => Top<MatchScreen>().ScreenState() == GameState.Active);
         return Top<MatchScreen>();
     }
 }

@@ -1,0 +1,190 @@
+using System;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+using Xunit;
+
+/// <summary>
+/// The options menu (MainMenu2), opened from the main menu's last entry, and the deck editor behind it.
+/// </summary>
+public class OptionsMenuTests
+{
+    static string Selected(RenderContext menu) => GameThread.Run(() => menu.GetSelectedEntry().GetText());
+
+    /// <summary>
+    /// Moves down the menu to the entry with the given text key and presses Enter on it.
+    /// </summary>
+    static void Choose(RenderContext menu, int key)
+    {
+        for (int i = 0; i < 8 && Selected(menu) != StringLookup.Get(key); i++)
+            TheGame.Press(Keys.Down);
+        Assert.Equal(StringLookup.Get(key), Selected(menu));
+        TheGame.Press(Keys.Enter);
+    }
+
+    static bool OnTop<T>() where T : GameScreen => TheGame.Screens.Last() is T s && s.ScreenState() == GameState.Active;
+
+    static MainMenu2 Options()
+    {
+        TheGame.MainMenu();
+        TheGame.Frames(2);
+        Choose(TheGame.MainMenu(), -245423356);
+        Assert.True(TheGame.Until(() => OnTop<MainMenu2>(), 5));
+        return TheGame.Top<MainMenu2>();
+    }
+
+    static string Dialog() => TheGame.Until(() => OnTop<ErrorState>(), 5) ? GameThread.Run(() => TheGame.Top<ErrorState>().Description) : null;
+
+    [Fact]
+    public void MusicEntryCyclesTheModesAndTheGamePlaysEachModesSong()
+    {
+        MainMenu2 menu = Options();
+        for (int i = 0; i < 3; i++)
+        {
+            Difficulty before = MainMenu2.GetMode();
+            Choose(menu, -245427566);
+            Difficulty mode = MainMenu2.GetMode();
+            Assert.Equal((Difficulty)(((int)before + 1) % 3), mode);
+            Assert.EndsWith(mode.ToString().Replace('_', ' '), GameThread.Run(() => ((MenuItem)menu.GetSelectedEntry()).Text()));
+            TheGame.Frames(3);
+            GameThread.Run(() =>
+            {
+                if (mode == Difficulty.None)
+                    Assert.NotEqual(MediaState.Playing, MediaPlayer.State);
+                else
+                {
+                    Assert.Equal(MediaState.Playing, MediaPlayer.State);
+                    Assert.Same(TheGame.Game.Songs[StringLookup.Get(mode == Difficulty.Drinkards_Theme ? -245416353 : -245416384)], MediaPlayer.Queue.ActiveSong);
+                }
+            });
+        }
+    }
+
+    [Fact]
+    public void TrialEntriesShowTheGamesDialogsAndCreditsAreListed()
+    {
+        int count = QuestionScreen.Questions.Count;
+        Choose(Options(), -245420040);
+        Assert.Equal(StringLookup.Get(-245424800) + count + StringLookup.Get(-245424676), Dialog());
+        Choose(Options(), -245427639);
+        Assert.Equal(StringLookup.Get(-245425078) + count + StringLookup.Get(-245424676), Dialog());
+        Choose(Options(), -245418802);
+        Assert.True(TheGame.Until(() => OnTop<CreditsScreen>(), 5));
+        // Tell friends: the profile is signed in, the Guide refuses to compose, so the game's own dialog shows.
+        Assert.NotNull(GameThread.Run(() => Gamer.SignedInGamers[TheGame.Game.ActivePlayer]));
+        Choose(Options(), -245427201);
+        Assert.Equal(StringLookup.Get(-245424742), Dialog());
+    }
+
+    [Fact]
+    public void OtherGamesOpensTheAdBrowserInsideTheGameQueuesTheRibbonAndEscapeReturns()
+    {
+        MainMenu2 menu = Options();
+        ProgressRecord record = GameThread.Run(() => Gamer.SignedInGamers[PlayerIndex.One].Tag as ProgressRecord);
+        Assert.NotNull(record);
+        record.HasRibbon = false;
+        Choose(menu, -245427381);
+        Assert.True(TheGame.Until(() => OnTop<ActiveScreen>(), 5));
+        Assert.Contains(menu, TheGame.Screens);
+        Assert.True(TheGame.Until(() => record.HasRibbon, 7));
+        TheGame.Press(Keys.Escape);
+        Assert.True(TheGame.Until(() => OnTop<MainMenu2>() && TheGame.Top<ActiveScreen>() == null, 5));
+    }
+
+    [Fact]
+    public void LeavingAfterAModeChangeWritesTheOptionsFile()
+    {
+        using (IsolatedStorageFile store = MainGame.GetStorage())
+            if (store.FileExists("lau.iol"))
+                store.DeleteFile("lau.iol");
+        MainMenu2 menu = Options();
+        Choose(menu, -245427566);
+        TheGame.Press(Keys.Escape);
+        Assert.True(TheGame.Until(() => TheGame.Top<MainMenu2>() == null, 5));
+        using (IsolatedStorageFile store = MainGame.GetStorage())
+        using (StreamReader reader = new StreamReader(store.OpenFile("lau.iol", FileMode.Open)))
+            Assert.Equal(StringLookup.Get(-245424982) + (int)MainMenu2.GetMode(), reader.ReadLine());
+    }
+
+    [Fact]
+    public void ScoreSyncCallsBackWithNothingToSend()
+    {
+        TheGame.MainMenu();
+        bool called = false;
+        GameThread.Run(() => TheGame.Game.GetTracker().GetMonitor().Register(() => called = true, true));
+        Assert.True(TheGame.Until(() => called, 5));
+    }
+
+    [Fact]
+    public void PaidDeckEditorPagesTogglesCategoriesAndKeepsAtLeastOneCard()
+    {
+        int[] keys = QuestionScreen.Questions.Keys.ToArray();
+        string activity = StringLookup.Get(-245418054);
+        TheGame.Paid(true);
+        try
+        {
+            MainMenu2 options = Options();
+            Assert.All(keys, k => Assert.True(MainMenu2.PageStates[k]));
+            Choose(options, -245427639);
+            Assert.True(TheGame.Until(() => OnTop<ToggleMenu>(), 5));
+            ToggleMenu deck = TheGame.Top<ToggleMenu>();
+            Func<int, bool> on = k => GameThread.Run(() => deck.GetEnabled(k));
+
+            // Right turns to the second page of 12, where Enter toggles the 13th card.
+            TheGame.Press(Keys.Right);
+            TheGame.Press(Keys.Enter);
+            Assert.False(on(keys[12]));
+            Assert.True(on(keys[0]));
+
+            // X: the category screen. The first entry counts all cards: partly off reads as off, so it switches all on, then all off.
+            TheGame.Press(Keys.X);
+            Assert.True(TheGame.Until(() => OnTop<ReturnScreen>(), 5));
+            TheGame.Press(Keys.Enter);
+            Assert.All(keys, k => Assert.True(on(k)));
+            TheGame.Press(Keys.Enter);
+            Assert.All(keys, k => Assert.False(on(k)));
+            // The second entry switches exactly the cards of its category.
+            TheGame.Press(Keys.Down);
+            TheGame.Press(Keys.Enter);
+            Assert.All(keys, k => Assert.Equal(QuestionScreen.Questions[k][2] == activity, on(k)));
+            Assert.Contains(keys, k => !on(k));
+            TheGame.Press(Keys.Enter);
+            Assert.All(keys, k => Assert.False(on(k)));
+
+            // With no card on, leaving shows a message and the deck editor stays.
+            TheGame.Press(Keys.Escape);
+            Assert.True(TheGame.Until(() => OnTop<ToggleMenu>(), 5));
+            TheGame.Press(Keys.Escape);
+            Assert.True(TheGame.Until(() => OnTop<MessagePanel>(), 5));
+            Assert.False(deck.IsExiting());
+            TheGame.Press(Keys.Enter);
+            Assert.True(TheGame.Until(() => OnTop<ToggleMenu>(), 5));
+
+            // All on again, one card off, then leaving stores the change and marks the options for saving.
+            TheGame.Press(Keys.X);
+            Assert.True(TheGame.Until(() => OnTop<ReturnScreen>(), 5));
+            TheGame.Press(Keys.Enter);
+            TheGame.Press(Keys.Escape);
+            Assert.True(TheGame.Until(() => OnTop<ToggleMenu>(), 5));
+            TheGame.Press(Keys.Left);
+            TheGame.Press(Keys.Enter);
+            Assert.False(on(keys[0]));
+            Assert.True(on(keys[12]));
+            TheGame.Press(Keys.Escape);
+            Assert.True(TheGame.Until(() => OnTop<MainMenu2>(), 5));
+            Assert.False(MainMenu2.PageStates[keys[0]]);
+            Assert.True(MainMenu2.PageStates[keys[12]]);
+            Assert.True(options.ForceSave);
+        }
+        finally
+        {
+            foreach (int k in keys)
+                MainMenu2.PageStates[k] = true;
+            TheGame.Paid(false);
+        }
+    }
+}
