@@ -20,18 +20,13 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public static void ShowMarketplace(PlayerIndex player)
         {
-            throw new GamerPrivilegeException("The marketplace can't be reached.");
+            throw new InvalidOperationException("The marketplace can't be reached.");
         }
 
         public static void ShowComposeMessage(PlayerIndex player, string text, IEnumerable<Gamer> recipients)
         {
-            throw new GamerPrivilegeException("Messages can't be sent.");
+            throw new InvalidOperationException("Messages can't be sent.");
         }
-    }
-
-    public class GamerPrivilegeException : Exception
-    {
-        public GamerPrivilegeException(string message) : base(message) { }
     }
 
     public abstract class Gamer
@@ -76,12 +71,6 @@ namespace Microsoft.Xna.Framework.GamerServices
             SignedInGamers.Add(gamer);
             SignedIn?.Invoke(null, new SignedInEventArgs(gamer));
         }
-
-        internal static void SignOut(SignedInGamer gamer)
-        {
-            SignedInGamers.Remove(gamer);
-            SignedOut?.Invoke(null, new SignedOutEventArgs(gamer));
-        }
     }
 
     public sealed class GamerPrivileges
@@ -121,7 +110,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         internal void Add(T gamer) { gamers.Add(gamer); }
-        internal void Remove(T gamer) { gamers.Remove(gamer); }
 
         public IEnumerator<T> GetEnumerator() { return gamers.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }

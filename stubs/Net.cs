@@ -12,8 +12,6 @@ namespace Microsoft.Xna.Framework.Net
     {
         public PacketWriter() : base(new MemoryStream()) { }
 
-        public int Length => (int)BaseStream.Length;
-
         internal byte[] TakeBytes()
         {
             MemoryStream stream = (MemoryStream)BaseStream;
@@ -26,8 +24,6 @@ namespace Microsoft.Xna.Framework.Net
     public sealed class PacketReader : BinaryReader
     {
         public PacketReader() : base(new MemoryStream()) { }
-
-        public int Length => (int)BaseStream.Length;
 
         internal void Fill(byte[] bytes)
         {

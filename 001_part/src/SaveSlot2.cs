@@ -15,7 +15,6 @@ sealed class SaveSlot2
 {
     private readonly int maxCount;
     private readonly List<SaveSlot> entries = new List<SaveSlot>();
-    private readonly Dictionary<string, SaveSlot> byGamertag = new Dictionary<string, SaveSlot>();
 
     public SaveSlot2(int maxCount)
     {
@@ -46,7 +45,7 @@ sealed class SaveSlot2
 
     public bool IsAchievementComplete(string gamertag)
     {
-        return byGamertag.ContainsKey(gamertag);
+        return entries.Exists(entry => entry.GetGamertag() == gamertag);
     }
 
     /// <summary>
@@ -55,13 +54,12 @@ sealed class SaveSlot2
     /// </summary>
     public bool IsAchievementComplete(SaveSlot entry)
     {
-        SaveSlot old;
-        if (byGamertag.TryGetValue(entry.GetGamertag(), out old))
+        SaveSlot old = entries.Find(e => e.GetGamertag() == entry.GetGamertag());
+        if (old != null)
         {
             if (entry.GetTrophies() <= old.GetTrophies())
                 return false;
             entries.Remove(old);
-            byGamertag.Remove(old.GetGamertag());
         }
 
         // Binary search for the first entry with fewer trophies; equal entries keep their place.
@@ -80,12 +78,8 @@ sealed class SaveSlot2
             return false;
 
         entries.Insert(low, entry);
-        byGamertag[entry.GetGamertag()] = entry;
         if (entries.Count > maxCount)
-        {
-            byGamertag.Remove(entries[maxCount].GetGamertag());
             entries.RemoveAt(maxCount);
-        }
         return true;
     }
 
@@ -126,7 +120,6 @@ sealed class SaveSlot2
     public void ResetPacketState()
     {
         entries.Clear();
-        byGamertag.Clear();
     }
 
     /// <summary>

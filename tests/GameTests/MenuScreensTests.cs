@@ -7,17 +7,10 @@ using Xunit;
 /// </summary>
 public class MenuScreensTests
 {
-    /// <summary>
-    /// Presses Down on the top menu until the entry with the given text is selected.
-    /// </summary>
     static void Select(string text)
     {
-        for (int i = 0; i < 20 && GameThread.Run(() => ((RenderContext)TheGame.Screens.Last()).GetSelectedEntry().GetText()) != text; i++)
-            TheGame.Press(Keys.Down);
-        Assert.Equal(text, GameThread.Run(() => ((RenderContext)TheGame.Screens.Last()).GetSelectedEntry().GetText()));
+        TheGame.Select((RenderContext)TheGame.Screens.Last(), text);
     }
-
-    static string Selected(RenderContext menu) => GameThread.Run(() => menu.GetSelectedEntry().GetText());
 
     [Fact]
     public void HelpFromTheMainMenuMovesThroughItsEntriesAndItsLastEntryClosesIt()
@@ -34,7 +27,7 @@ public class MenuScreensTests
         Assert.Same(LevelMenu.Items[1], GameThread.Run(() => help.GetSelectedEntry()));
         TheGame.Press(Keys.Up);
         TheGame.Press(Keys.Up);
-        Assert.Equal(StringLookup.Get(-245427993), Selected(help));
+        Assert.Equal(StringLookup.Get(-245427993), TheGame.Selected(help));
 
         TheGame.Press(Keys.Enter);
         Assert.True(TheGame.Until(() => TheGame.Top<LevelMenu>() == null));
@@ -90,9 +83,9 @@ public class MenuScreensTests
             var seen = new System.Collections.Generic.List<string>();
             do
             {
-                seen.Add(Selected(menu));
+                seen.Add(TheGame.Selected(menu));
                 TheGame.Press(Keys.Down);
-            } while (Selected(menu) != StringLookup.Get(-245418802) && seen.Count < 10);
+            } while (TheGame.Selected(menu) != StringLookup.Get(-245418802) && seen.Count < 10);
             Assert.Equal(new[] { StringLookup.Get(-245418802), StringLookup.Get(-245423356), StringLookup.Get(-245423666),
                 StringLookup.Get(-245423790), StringLookup.Get(-245423469) }, seen);
 

@@ -13,16 +13,13 @@ using Xunit;
 /// </summary>
 public class OptionsMenuTests
 {
-    static string Selected(RenderContext menu) => GameThread.Run(() => menu.GetSelectedEntry().GetText());
 
     /// <summary>
     /// Moves down the menu to the entry with the given text key and presses Enter on it.
     /// </summary>
     static void Choose(RenderContext menu, int key)
     {
-        for (int i = 0; i < 8 && Selected(menu) != StringLookup.Get(key); i++)
-            TheGame.Press(Keys.Down);
-        Assert.Equal(StringLookup.Get(key), Selected(menu));
+        TheGame.Select(menu, StringLookup.Get(key));
         TheGame.Press(Keys.Enter);
     }
 

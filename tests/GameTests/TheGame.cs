@@ -42,6 +42,21 @@ public static class TheGame
 
     public static T Top<T>() where T : GameScreen => Screens.OfType<T>().LastOrDefault();
 
+    /// <summary>
+    /// The text of the menu's selected entry.
+    /// </summary>
+    internal static string Selected(RenderContext menu) => GameThread.Run(() => menu.GetSelectedEntry().GetText());
+
+    /// <summary>
+    /// Presses Down until the menu's entry with the given text is selected.
+    /// </summary>
+    internal static void Select(RenderContext menu, string text)
+    {
+        for (int i = 0; i < 20 && Selected(menu) != text; i++)
+            Press(Keys.Down);
+        Xunit.Assert.Equal(text, Selected(menu));
+    }
+
     public static void Frames(int count) { GameThread.Frames(Game, count); }
 
     public static void Press(Keys key) { GameThread.Press(Game, key); }
