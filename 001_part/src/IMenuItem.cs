@@ -78,7 +78,7 @@ class IMenuItem {
         // unselected one stays at 1.
         float scale = 1 + pulsate * 0.05f * selectionFade;
 
-        // Alpha comes from the screen's ws(), so entries fade together with their screen.
+        // Alpha comes from the screen's GetTransitionAlpha(), so entries fade together with their screen.
         color = new Color(color.R, color.G, color.B, (int)screen.GetTransitionAlpha());
 
         ComponentHost host = screen.GetDrawableMenu();

@@ -30,10 +30,10 @@ public sealed partial class MainGame : Game
 	public GameTime CurrentTime = new GameTime ();
 	public Texture2D Logo;
 	public readonly Dictionary<string, SoundEffect> SoundEffects = new Dictionary<string, SoundEffect> ();
-	public readonly string[] SoundNames = { StringLookup.Get(-245416260), StringLookup.Get(-245419945), StringLookup.Get(-245418180), StringLookup.Get(-245418634), StringLookup.Get(-245419760) };
+	public readonly string[] SoundNames = { StringLookup.Get (-245416260), StringLookup.Get (-245419945), StringLookup.Get (-245418180), StringLookup.Get (-245418634), StringLookup.Get (-245419760) };
 	public readonly Dictionary<string, Song> Songs = new Dictionary<string, Song> ();
-	public readonly string[] SongNames = { StringLookup.Get(-245416277), StringLookup.Get(-245416353), StringLookup.Get(-245416384) };
-	public readonly string[] Labels = { StringLookup.Get(-245416338), StringLookup.Get(-245416428), StringLookup.Get(-245416444), StringLookup.Get(-245416396), StringLookup.Get(-245415969), StringLookup.Get(-245415997), StringLookup.Get(-245415945), StringLookup.Get(-245416033), StringLookup.Get(-245416051), StringLookup.Get(-245416015), StringLookup.Get(-245416103), StringLookup.Get(-245416114), StringLookup.Get(-245416068), StringLookup.Get(-245416084), StringLookup.Get(-245416173), StringLookup.Get(-245416185) };
+	public readonly string[] SongNames = { StringLookup.Get (-245416277), StringLookup.Get (-245416353), StringLookup.Get (-245416384) };
+	public readonly string[] Labels = { StringLookup.Get (-245416338), StringLookup.Get (-245416428), StringLookup.Get (-245416444), StringLookup.Get (-245416396), StringLookup.Get (-245415969), StringLookup.Get (-245415997), StringLookup.Get (-245415945), StringLookup.Get (-245416033), StringLookup.Get (-245416051), StringLookup.Get (-245416015), StringLookup.Get (-245416103), StringLookup.Get (-245416114), StringLookup.Get (-245416068), StringLookup.Get (-245416084), StringLookup.Get (-245416173), StringLookup.Get (-245416185) };
 	public Texture2D Background;
 	public bool MusicStarted;
 	private ComponentHost host;
@@ -82,7 +82,7 @@ public sealed partial class MainGame : Game
 		ScreenSize = new Point (1280, 720);
 		graphics.PreferredBackBufferWidth = ScreenSize.X;
 		graphics.PreferredBackBufferHeight = ScreenSize.Y;
-		Content.RootDirectory = StringLookup.Get(-245416318);
+		Content.RootDirectory = StringLookup.Get (-245416318);
 		host = new ComponentHost (this);
 		Components.Add (host);
 		Components.Add (new Microsoft.Xna.Framework.GamerServices.GamerServicesComponent (this));
@@ -170,27 +170,27 @@ public sealed partial class MainGame : Game
 	protected override void LoadContent ()
 	{
 		SetSpriteBatch (new SpriteBatch (GraphicsDevice));
-		Background = Content.Load<Texture2D> (StringLookup.Get(-245418786));
+		Background = Content.Load<Texture2D> (StringLookup.Get (-245418786));
 		pixel = new Texture2D (GraphicsDevice, 1, 1);
 		pixel.SetData (new Color[] { Color.White });
-		stripeTexture = Content.Load<Texture2D> (StringLookup.Get(-245416131));
-		columnTexture = Content.Load<Texture2D> (StringLookup.Get(-245416158));
-		streakOverlay = Content.Load<Texture2D> (StringLookup.Get(-245417775));
-		streakFrame = Content.Load<Texture2D> (StringLookup.Get(-245417787));
-		streakFill = Content.Load<Texture2D> (StringLookup.Get(-245417745));
-		streakSlot = Content.Load<Texture2D> (StringLookup.Get(-245417838));
-		streakMarker = Content.Load<Texture2D> (StringLookup.Get(-245417853));
-		spinnerTexture = Content.Load<Texture2D> (StringLookup.Get(-245417807));
+		stripeTexture = Content.Load<Texture2D> (StringLookup.Get (-245416131));
+		columnTexture = Content.Load<Texture2D> (StringLookup.Get (-245416158));
+		streakOverlay = Content.Load<Texture2D> (StringLookup.Get (-245417775));
+		streakFrame = Content.Load<Texture2D> (StringLookup.Get (-245417787));
+		streakFill = Content.Load<Texture2D> (StringLookup.Get (-245417745));
+		streakSlot = Content.Load<Texture2D> (StringLookup.Get (-245417838));
+		streakMarker = Content.Load<Texture2D> (StringLookup.Get (-245417853));
+		spinnerTexture = Content.Load<Texture2D> (StringLookup.Get (-245417807));
 		rowTextures = new Texture2D[3];
-		rowTextures[0] = Content.Load<Texture2D> (StringLookup.Get(-245417894));
-		rowTextures[1] = Content.Load<Texture2D> (StringLookup.Get(-245417918));
-		rowTextures[2] = Content.Load<Texture2D> (StringLookup.Get(-245417866));
-		spareTexture = Content.Load<Texture2D> (StringLookup.Get(-245417881));
-		titleTexture = Content.Load<Texture2D> (StringLookup.Get(-245417966));
-		titleBackground = Content.Load<Texture2D> (StringLookup.Get(-245417972));
-		openingBackground = Content.Load<Texture2D> (StringLookup.Get(-245417923));
+		rowTextures[0] = Content.Load<Texture2D> (StringLookup.Get (-245417894));
+		rowTextures[1] = Content.Load<Texture2D> (StringLookup.Get (-245417918));
+		rowTextures[2] = Content.Load<Texture2D> (StringLookup.Get (-245417866));
+		spareTexture = Content.Load<Texture2D> (StringLookup.Get (-245417881));
+		titleTexture = Content.Load<Texture2D> (StringLookup.Get (-245417966));
+		titleBackground = Content.Load<Texture2D> (StringLookup.Get (-245417972));
+		openingBackground = Content.Load<Texture2D> (StringLookup.Get (-245417923));
 		openingScale = new Vector2 (1280f / openingBackground.Width, 720f / openingBackground.Height);
-		Logo = Content.Load<Texture2D> (StringLookup.Get(-245417946));
+		Logo = Content.Load<Texture2D> (StringLookup.Get (-245417946));
 		foreach (string key in SoundNames)
 			SoundEffects.Add (key, Content.Load<SoundEffect> (key));
 		foreach (string key in SongNames)
@@ -214,9 +214,9 @@ public sealed partial class MainGame : Game
 		if (MediaPlayer.GameHasControl && MediaPlayer.State != MediaState.Playing && !MusicStarted && gameTime.TotalGameTime >= openingDuration && (int)MainMenu2.GetMode () != 0)
 		{
 			if (MainMenu2.GetMode () == Difficulty.Drinkards_Theme)
-				MediaPlayer.Play (Songs [StringLookup.Get(-245416353)]);
+				MediaPlayer.Play (Songs [StringLookup.Get (-245416353)]);
 			else if (MainMenu2.GetMode () == Difficulty.New_Drinkards)
-				MediaPlayer.Play (Songs [StringLookup.Get(-245416384)]);
+				MediaPlayer.Play (Songs [StringLookup.Get (-245416384)]);
 			MediaPlayer.IsRepeating = true;
 			MusicStarted = true;
 		}

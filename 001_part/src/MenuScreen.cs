@@ -32,7 +32,7 @@ class MenuScreen : RenderContext {
     }
 
     /// <summary>
-    /// Text box for the description, 490 by 300 px, placed from half of xs() and half of mg().
+    /// Text box for the description, 490 by 300 px, placed from half of GetWidth() and half of GetHeight().
     /// </summary>
     public virtual Rectangle Bounds() {
         return new Rectangle(MainGame.Instance.GetWidth() / 2 - 90, MainGame.Instance.GetHeight() / 2 - 120, 490, 300);
@@ -64,7 +64,7 @@ class MenuScreen : RenderContext {
         MainGame.Instance.GetSpriteBatch().Draw(QuestionScreen.PanelTexture, Origin - panelOrigin, panelColor);
 
         // descriptionOptions is one static object, so its colour is set again before each draw.
-        // The shadow pass uses a sixth of ws() as alpha, and the text pass below uses the full
+        // The shadow pass uses a sixth of GetTransitionAlpha() as alpha, and the text pass below uses the full
         // value.
         descriptionOptions.SetColor(new Color(30, 30, 30, (int)(GetTransitionAlpha() / 6)));
 

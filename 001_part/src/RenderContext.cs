@@ -93,7 +93,7 @@ class RenderContext : GameScreen {
         base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 
         for (int index = 0; index < entries.Count; index++) {
-            // An entry is highlighted only when cs() is true and its index matches.
+            // An entry is highlighted only when IsActive() is true and its index matches.
             bool isSelected = IsActive() && index == SelectedIndex;
 
             entries[index].Update(this, isSelected, gameTime);
@@ -104,8 +104,8 @@ class RenderContext : GameScreen {
         SpriteBatch spriteBatch = MainGame.Instance.GetSpriteBatch();
         SpriteFont font = GetFont();
         Vector2 position = GetEntriesPosition();
-        // Squaring eases the slide: wr() = 0.5 gives 0.25, which shifts entries 64 px left when
-        // wt() is 0 and 128 px right otherwise.
+        // Squaring eases the slide: GetTransitionPosition() = 0.5 gives 0.25, which shifts entries 64 px left when
+        // ScreenState() is 0 and 128 px right otherwise.
         float transitionOffset = GetTransitionPosition() * GetTransitionPosition();
 
         if (ScreenState() == 0) {
@@ -139,7 +139,7 @@ class RenderContext : GameScreen {
         // 80 - 96 = -16, above the top edge.
         titlePosition.Y -= transitionOffset * 1.2f * GetTitlePosition().Y;
 
-        // The shadow is drawn first, 4 px right and down, at a quarter alpha that fades as wr()
+        // The shadow is drawn first, 4 px right and down, at a quarter alpha that fades as GetTransitionPosition()
         // rises, so the real title covers it.
         Color shadowColor = Color.Black * (0.25f * (1 - GetTransitionPosition()));
         spriteBatch.DrawString(font, GetMenuTitle(), titlePosition + Vector2.One * 4f, shadowColor, 0,

@@ -73,8 +73,8 @@ sealed class ReturnScreen : MenuScreen {
     public override void Draw(GameTime gameTime) {
         base.Draw(gameTime);
 
-        // Same squared easing as the entries: wr() = 0.5 shifts the checkboxes 128 px left when
-        // wt() is 0.
+        // Same squared easing as the entries: GetTransitionPosition() = 0.5 shifts the checkboxes 128 px left when
+        // ScreenState() is 0.
         float transitionOffset = GetTransitionPosition() * GetTransitionPosition();
         // The -44, 11 offset puts each checkbox to the left of its label.
         Vector2 position = GetEntriesPosition() + new Vector2(-44, 11);
