@@ -47,6 +47,18 @@ public static class GameThread
         Run(() => { for (int i = 0; i < count; i++) game.RunOneFrame(); });
     }
 
+    /// <summary>
+    /// Holds these keys down, and lets go of all others, until the next call.
+    /// </summary>
+    public static void Hold(params Keys[] keys)
+    {
+        Run(() => {
+            var held = (List<Keys>)keysField.GetValue(null);
+            held.Clear();
+            held.AddRange(keys);
+        });
+    }
+
     public static void Press(Game game, Keys key)
     {
         Run(() => {

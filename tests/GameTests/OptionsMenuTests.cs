@@ -108,12 +108,26 @@ public class OptionsMenuTests
     }
 
     [Fact]
-    public void ScoreSyncCallsBackWithNothingToSend()
+    public void ExitSendsTheScoresAndThenEndsTheGame()
     {
-        TheGame.MainMenu();
-        bool called = false;
-        GameThread.Run(() => TheGame.Game.GetTracker().GetMonitor().Register(() => called = true, true));
-        Assert.True(TheGame.Until(() => called, 5));
+        MainMenu2 menu = Options();
+        Session session = TheGame.Game.GetTracker().GetMonitor();
+        bool exited = false, stillSyncing = true, stillEnabled = true;
+        // The test's game is kept: its exit is cancelled once it is seen.
+        EventHandler<ExitingEventArgs> exiting = (s, e) => { exited = true; stillSyncing = session.us(); stillEnabled = session.Enabled; e.Cancel = true; };
+        GameThread.Run(() => { session.Enabled = true; TheGame.Game.Exiting += exiting; });
+        try
+        {
+            Choose(menu, -245424957);
+            Assert.True(TheGame.Until(() => exited, 5));
+            // The game ended from the sync's callback: the sync was done, and it had stopped the session.
+            Assert.False(stillSyncing);
+            Assert.False(stillEnabled);
+        }
+        finally
+        {
+            GameThread.Run(() => TheGame.Game.Exiting -= exiting);
+        }
     }
 
     [Fact]

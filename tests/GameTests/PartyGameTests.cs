@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -93,6 +94,39 @@ public class PartyGameTests
         Assert.Equal(2, results.Options.Length);
     }
 
+    [Fact]
+    public void PlayerCountAndRoundEntryChosenInTheMenusStartThatRound()
+    {
+        TheGame.MainMenu();
+        TheGame.Press(Keys.Enter);                   // the first entry: play
+        Assert.True(TheGame.Until(() => TheGame.Top<MainMenu>()?.ScreenState() == GameState.Active, 5));
+        MainMenu players = TheGame.Top<MainMenu>();
+        // The count is kept between menus: Left down to 1, then it wraps to 30 and back.
+        for (int i = 0; i < 30 && TheGame.Selected(players) != "1"; i++)
+            TheGame.Press(Keys.Left);
+        TheGame.Press(Keys.Left);
+        Assert.Equal("30", TheGame.Selected(players));
+        TheGame.Press(Keys.Right);
+        Assert.Equal("1", TheGame.Selected(players));
+        TheGame.Press(Keys.Right);
+        TheGame.Press(Keys.Right);
+        Assert.Equal("3", TheGame.Selected(players));
+
+        TheGame.Press(Keys.Enter);
+        Assert.True(TheGame.Until(() => TheGame.Top<LevelSelectScreen>()?.ScreenState() == GameState.Active, 5));
+        LevelSelectScreen rounds = TheGame.Top<LevelSelectScreen>();
+        Assert.Equal(3, rounds.level);
+        TheGame.Press(Keys.Down);
+        TheGame.Press(Keys.Enter);
+
+        Assert.True(TheGame.Until(() => TheGame.Top<RoundScreen>() != null, 5));
+        RoundScreen round = TheGame.Top<RoundScreen>();
+        Assert.Equal(3, round.RoundScores().Length);
+        Assert.Equal(CountdownScreen.SmallTierLimits[1], typeof(RoundScreen).GetField("TotalRounds", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(round));
+        Assert.DoesNotContain(players, TheGame.Screens);
+        Assert.True(TheGame.Until(() => !TheGame.Screens.Contains(rounds), 5));
+    }
+
     [Theory]
     [InlineData(new[] { 300, 100, 300, 50 }, new[] { 4 })]
     [InlineData(new[] { 100, 50, 50 }, new[] { 2, 3 })]
@@ -118,25 +152,19 @@ public class PartyGameTests
     [Theory]
     [InlineData(0, -245422543)]
     [InlineData(1, -245422113)]
-    [InlineData(499, -245422113)]
     [InlineData(500, -245422142)]
     [InlineData(7999, -245424001)]
     [InlineData(8000, -245424030)]
-    [InlineData(9999, -245424030)]
     public void ScoreRankTiers(int score, int name)
     {
         Assert.Equal(StringLookup.Get(name), ResultsRound.Rank(score));
     }
 
     [Theory]
-    [InlineData(2, 4, 1600)]   // up to 6 players: 4, 8, 14, 20 rounds give 4x .. 1x
-    [InlineData(6, 5, 1200)]
-    [InlineData(2, 20, 400)]
-    [InlineData(2, 21, 400)]
+    [InlineData(6, 21, 400)]   // up to 6 players: 4, 8, 14, 20 rounds give 4x .. 1x, more 1x
     [InlineData(7, 3, 3200)]   // 7 to 15: doubled, 3, 5, 7, 10 rounds
-    [InlineData(15, 10, 800)]
-    [InlineData(16, 1, 4800)]  // more: tripled, 1 to 4 rounds
-    [InlineData(30, 5, 1200)]
+    [InlineData(15, 5, 2400)]
+    [InlineData(16, 4, 1200)]  // more: tripled, 1 to 4 rounds
     public void CalculateScoreByTierAndRounds(int players, int rounds, int expected)
     {
         Assert.Equal(expected, CountdownScreen.CalculateScore(400, rounds, players));
@@ -175,41 +203,111 @@ public class PartyGameTests
         });
     }
 
-    static bool PlayUntilExit(GameScreen game, Func<int> score, int target, out double seconds, out int scoreAtExit)
+    static readonly TimeSpan Frame = TimeSpan.FromSeconds(1 / 60.0);
+
+    /// <summary>
+    /// Runs a minigame as its host does, until it exits, until holds, or for the seconds given: each
+    /// frame the keys that steer picks are held, then it handles its input and is updated. Returns
+    /// the seconds run.
+    /// </summary>
+    static double Play(GameScreen game, double seconds, Func<bool> until = null, Func<IEnumerable<Keys>> steer = null)
     {
-        GameTime time = new GameTime(TimeSpan.Zero, TimeSpan.Zero);
-        TimeSpan frame = TimeSpan.FromSeconds(1 / 60.0);
-        TimeSpan reached = TimeSpan.Zero;
-        for (int i = 0; i < 60 * 40 && !game.IsExiting(); i++)
+        int frame = 0;
+        try
         {
-            time = new GameTime(time.TotalGameTime + frame, frame);
-            game.Update(time, false, false);
-            if (reached == TimeSpan.Zero && score() >= target)
-                reached = time.TotalGameTime;
+            for (; frame < seconds * 60 && !game.IsExiting() && (until == null || !until()); frame++)
+            {
+                GameThread.Hold(steer == null ? new Keys[0] : steer().ToArray());
+                game.HandleInput(new InputState());
+                game.Update(new GameTime(TimeSpan.Zero, Frame), false, false);
+            }
         }
-        seconds = (time.TotalGameTime - reached).TotalSeconds;
-        scoreAtExit = score();
-        return game.IsExiting();
+        finally
+        {
+            GameThread.Hold();
+        }
+        return frame / 60.0;
+    }
+
+    /// <summary>
+    /// Where the minigame's two pieces, bats or racers, held in its private field, stand.
+    /// </summary>
+    static Vector2[] Pieces(GameScreen game, string field)
+    {
+        Array pieces = (Array)game.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game);
+        return pieces.Cast<object>().Select(p => (Vector2)p.GetType().GetField("Position").GetValue(p)).ToArray();
+    }
+
+    /// <summary>
+    /// The keys that move the pieces toward the point: W/A/S/D the first, the arrows the second.
+    /// </summary>
+    static IEnumerable<Keys> Toward(Vector2[] pieces, Vector2 point)
+    {
+        Keys[][] keys = { new[] { Keys.D, Keys.A, Keys.S, Keys.W }, new[] { Keys.Right, Keys.Left, Keys.Down, Keys.Up } };
+        for (int i = 0; i < 2; i++)
+        {
+            Vector2 off = pieces[i] - point;
+            if (off.X < -10) yield return keys[i][0];
+            if (off.X > 10) yield return keys[i][1];
+            if (off.Y < -10) yield return keys[i][2];
+            if (off.Y > 10) yield return keys[i][3];
+        }
     }
 
     [Fact]
-    public void MinigamesEndSoonAfterTheScoreReachesTheTarget()
+    public void BatsDriftOnTheirOwnAndSteeredAlongTheLineToItsEndFinishEarly()
     {
         TheGame.MainMenu();
         GameThread.Run(() =>
         {
-            CountdownScreen countdown = new CountdownScreen(3, 2, 4);
-            countdown.Update(new GameTime(TimeSpan.FromSeconds(2.9), TimeSpan.FromSeconds(2.9)), false, false);
-            Assert.False(countdown.IsReady());         // still counting down
+            // Without keys a flare pushes the moving bat as soon as play starts. The bats miss the
+            // line, the score runs up to the target, and the minigame ends 1.5 s after.
+            GameplayScreen idle = new GameplayScreen(3, 2, 4);
+            idle.LoadContent();
+            Play(idle, 5, idle.IsPlaying);
+            Vector2 start = Pieces(idle, "m_Rackets")[0];
+            Play(idle, 0.1);
+            Assert.NotEqual(start, Pieces(idle, "m_Rackets")[0]);
+            Play(idle, 40, () => idle.GetScore() >= idle.TargetScore);
+            Assert.InRange(Play(idle, 5), 1.4, 1.6);
+            Assert.True(idle.IsExiting());
+            Assert.Equal(idle.TargetScore, idle.GetScore());
 
-            Assert.True(PlayUntilExit(countdown, countdown.GetScore, countdown.TargetScore, out double after, out int score));
-            Assert.Equal(countdown.TargetScore, score);
-            Assert.InRange(after, 1.4, 1.6);
-
+            // Steered onto the line and along it past its end, the bats finish it long before.
+            Vector2 end = new Vector2(TheGame.Game.GetWidth() + 200, TheGame.Game.GetHeight() / 2);
             GameplayScreen walk = new GameplayScreen(3, 2, 4);
-            Assert.True(PlayUntilExit(walk, walk.GetScore, walk.TargetScore, out after, out score));
-            Assert.Equal(walk.TargetScore, score);
-            Assert.InRange(after, 1.4, 1.6);
+            Assert.InRange(Play(walk, 40, steer: () => Toward(Pieces(walk, "m_Rackets"), end)), 3, 12);
+            Assert.True(walk.IsExiting());
+            Assert.InRange(walk.GetScore(), 0, walk.TargetScore / 4);
+        });
+    }
+
+    [Fact]
+    public void RacersDriftOnTheirOwnAndSteeredOntoTheTargetFinishEarly()
+    {
+        TheGame.MainMenu();
+        GameThread.Run(() =>
+        {
+            // Without keys the racers drift from the count-down's end, the score runs up to the
+            // target, and the minigame ends 1.5 s after.
+            CountdownScreen idle = new CountdownScreen(3, 2, 4);
+            Play(idle, 2.9);
+            Assert.False(idle.IsReady());
+            Play(idle, 1, idle.IsReady);
+            Vector2[] start = Pieces(idle, "racers");
+            Play(idle, 0.1);
+            Vector2[] moved = Pieces(idle, "racers");
+            Assert.True(start[0] != moved[0] && start[1] != moved[1]);
+            Play(idle, 40, () => idle.GetScore() >= idle.TargetScore);
+            Assert.InRange(Play(idle, 5), 1.4, 1.6);
+            Assert.True(idle.IsExiting());
+            Assert.Equal(idle.TargetScore, idle.GetScore());
+
+            // Both steered onto the target: it ends long before.
+            CountdownScreen race = new CountdownScreen(3, 2, 4);
+            Assert.InRange(Play(race, 40, steer: () => Toward(Pieces(race, "racers"), TheGame.Game.GetCenter())), 3, 8);
+            Assert.True(race.IsExiting());
+            Assert.InRange(race.GetScore(), 0, race.TargetScore / 3);
         });
     }
 

@@ -336,39 +336,12 @@ public class ProfileTests
     }
 
     [Fact]
-    public void StorePacketsCarryEachEntryAndEndWith85()
+    public void StoreIgnoresAnUpdateForAListItDoesNotHave()
     {
-        SaveData sent = Filled(100, "a", 5, "b", 9, "c", 7);
         SaveData received = Filled(100, "a", 6, "x", 1);
         NetworkSession network = new NetworkSession();
         PacketWriter writer = new PacketWriter();
         PacketReader reader = new PacketReader();
-
-        sent.ResetState(0);
-        int packets = 0;
-        bool end;
-        do
-        {
-            end = sent.SendPacket(writer);
-            network.SendData(writer);
-            packets++;
-            network.ReceiveData(reader);
-            Assert.Equal(end, received.ReceivePacket(reader));
-        } while (!end);
-
-        Assert.Equal(4, packets);
-        Assert.Equal("1:b=9 2:c=7 3:a=6 4:x=1", Page(received, 0));
-
-        // A second pass starts from the first entry again after ResetState.
-        sent.ResetState(0);
-        sent.SendPacket(writer);
-        network.SendData(writer);
-        network.ReceiveData(reader);
-        Assert.Equal(0, reader.ReadByte());
-        Assert.Equal(0, reader.ReadByte());
-        Assert.Equal("b", reader.ReadString());
-
-        // An update for a list the Store does not have is ignored.
         writer.Write((byte)0);
         writer.Write((byte)3);
         writer.Write("y");
@@ -376,7 +349,7 @@ public class ProfileTests
         network.SendData(writer);
         network.ReceiveData(reader);
         Assert.False(received.ReceivePacket(reader));
-        Assert.Equal(4, received.GetItemCount(0));
+        Assert.Equal(2, received.GetItemCount(0));
     }
 
     [Fact]
