@@ -9,7 +9,6 @@ public class CrashReportTests
     public void ReportShowsTheTextWithLongLinesBrokenByAHyphenAndANewLine()
     {
         string line = new string('x', 250);
-        Environment.CurrentDirectory = AppContext.BaseDirectory;
         WrappedTextGame game = GameThread.Run(() => new WrappedTextGame("Failed\n" + line));
         GameThread.Frames(game, 2);
 

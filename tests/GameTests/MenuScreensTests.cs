@@ -7,18 +7,11 @@ using Xunit;
 /// </summary>
 public class MenuScreensTests
 {
-    static void Select(string text)
-    {
-        TheGame.Select((RenderContext)TheGame.Screens.Last(), text);
-    }
-
     [Fact]
     public void HelpFromTheMainMenuMovesThroughItsEntriesAndItsLastEntryClosesIt()
     {
-        TheGame.MainMenu();
-        Select(StringLookup.Get(-245423469));
-        TheGame.Press(Keys.Enter);
-        Assert.True(TheGame.Until(() => TheGame.Top<LevelMenu>()?.ScreenState() == GameState.Active));
+        TheGame.Choose(TheGame.MainMenu(), -245423469);
+        Assert.True(TheGame.Until(() => TheGame.Active<LevelMenu>()));
         LevelMenu help = TheGame.Top<LevelMenu>();
 
         // In trial the trial-only entry is listed, first.
@@ -60,10 +53,8 @@ public class MenuScreensTests
     [Fact]
     public void PurchaseInTrialShowsTheGamesOwnDialogWhichEnterCloses()
     {
-        TheGame.MainMenu();
-        Select(StringLookup.Get(-245423607));
-        TheGame.Press(Keys.Enter);
-        Assert.True(TheGame.Until(() => TheGame.Top<ErrorState>()?.ScreenState() == GameState.Active));
+        TheGame.Choose(TheGame.MainMenu(), -245423607);
+        Assert.True(TheGame.Until(() => TheGame.Active<ErrorState>()));
         Assert.Equal(StringLookup.Get(-245420915), GameThread.Run(() => TheGame.Top<ErrorState>().Description));
 
         TheGame.Press(Keys.Enter);
@@ -78,7 +69,7 @@ public class MenuScreensTests
         {
             TheGame.Paid(true);
             TheGame.Frames(1);
-            Select(StringLookup.Get(-245418802));
+            TheGame.Select(menu, StringLookup.Get(-245418802));
             // Once round the list: purchase is gone and credits sits where it was, before the last entry.
             var seen = new System.Collections.Generic.List<string>();
             do
@@ -90,7 +81,7 @@ public class MenuScreensTests
                 StringLookup.Get(-245423790), StringLookup.Get(-245423469) }, seen);
 
             TheGame.Press(Keys.Enter);
-            Assert.True(TheGame.Until(() => TheGame.Top<CreditsScreen>()?.ScreenState() == GameState.Active));
+            Assert.True(TheGame.Until(() => TheGame.Active<CreditsScreen>()));
             TheGame.Press(Keys.Enter);
             Assert.True(TheGame.Until(() => TheGame.Top<CreditsScreen>() == null));
             Assert.Same(menu, TheGame.Screens.Last());

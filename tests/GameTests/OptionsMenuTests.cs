@@ -14,22 +14,13 @@ using Xunit;
 public class OptionsMenuTests
 {
 
-    /// <summary>
-    /// Moves down the menu to the entry with the given text key and presses Enter on it.
-    /// </summary>
-    static void Choose(RenderContext menu, int key)
-    {
-        TheGame.Select(menu, StringLookup.Get(key));
-        TheGame.Press(Keys.Enter);
-    }
-
     static bool OnTop<T>() where T : GameScreen => TheGame.Screens.Last() is T s && s.ScreenState() == GameState.Active;
 
     static MainMenu2 Options()
     {
         TheGame.MainMenu();
         TheGame.Frames(2);
-        Choose(TheGame.MainMenu(), -245423356);
+        TheGame.Choose(TheGame.MainMenu(), -245423356);
         Assert.True(TheGame.Until(() => OnTop<MainMenu2>(), 5));
         return TheGame.Top<MainMenu2>();
     }
@@ -43,7 +34,7 @@ public class OptionsMenuTests
         for (int i = 0; i < 3; i++)
         {
             Difficulty before = MainMenu2.GetMode();
-            Choose(menu, -245427566);
+            TheGame.Choose(menu, -245427566);
             Difficulty mode = MainMenu2.GetMode();
             Assert.Equal((Difficulty)(((int)before + 1) % 3), mode);
             Assert.EndsWith(mode.ToString().Replace('_', ' '), GameThread.Run(() => ((MenuItem)menu.GetSelectedEntry()).Text()));
@@ -65,15 +56,15 @@ public class OptionsMenuTests
     public void TrialEntriesShowTheGamesDialogsAndCreditsAreListed()
     {
         int count = QuestionScreen.Questions.Count;
-        Choose(Options(), -245420040);
+        TheGame.Choose(Options(), -245420040);
         Assert.Equal(StringLookup.Get(-245424800) + count + StringLookup.Get(-245424676), Dialog());
-        Choose(Options(), -245427639);
+        TheGame.Choose(Options(), -245427639);
         Assert.Equal(StringLookup.Get(-245425078) + count + StringLookup.Get(-245424676), Dialog());
-        Choose(Options(), -245418802);
+        TheGame.Choose(Options(), -245418802);
         Assert.True(TheGame.Until(() => OnTop<CreditsScreen>(), 5));
         // Tell friends: the profile is signed in, the Guide refuses to compose, so the game's own dialog shows.
         Assert.NotNull(GameThread.Run(() => Gamer.SignedInGamers[TheGame.Game.ActivePlayer]));
-        Choose(Options(), -245427201);
+        TheGame.Choose(Options(), -245427201);
         Assert.Equal(StringLookup.Get(-245424742), Dialog());
     }
 
@@ -84,7 +75,7 @@ public class OptionsMenuTests
         ProgressRecord record = GameThread.Run(() => Gamer.SignedInGamers[PlayerIndex.One].Tag as ProgressRecord);
         Assert.NotNull(record);
         record.HasRibbon = false;
-        Choose(menu, -245427381);
+        TheGame.Choose(menu, -245427381);
         Assert.True(TheGame.Until(() => OnTop<ActiveScreen>(), 5));
         Assert.Contains(menu, TheGame.Screens);
         Assert.True(TheGame.Until(() => record.HasRibbon, 7));
@@ -99,7 +90,7 @@ public class OptionsMenuTests
             if (store.FileExists("lau.iol"))
                 store.DeleteFile("lau.iol");
         MainMenu2 menu = Options();
-        Choose(menu, -245427566);
+        TheGame.Choose(menu, -245427566);
         TheGame.Press(Keys.Escape);
         Assert.True(TheGame.Until(() => TheGame.Top<MainMenu2>() == null, 5));
         using (IsolatedStorageFile store = MainGame.GetStorage())
@@ -118,7 +109,7 @@ public class OptionsMenuTests
         GameThread.Run(() => { session.Enabled = true; TheGame.Game.Exiting += exiting; });
         try
         {
-            Choose(menu, -245424957);
+            TheGame.Choose(menu, -245424957);
             Assert.True(TheGame.Until(() => exited, 5));
             // The game ended from the sync's callback: the sync was done, and it had stopped the session.
             Assert.False(stillSyncing);
@@ -140,7 +131,7 @@ public class OptionsMenuTests
         {
             MainMenu2 options = Options();
             Assert.All(keys, k => Assert.True(MainMenu2.PageStates[k]));
-            Choose(options, -245427639);
+            TheGame.Choose(options, -245427639);
             Assert.True(TheGame.Until(() => OnTop<ToggleMenu>(), 5));
             ToggleMenu deck = TheGame.Top<ToggleMenu>();
             Func<int, bool> on = k => GameThread.Run(() => deck.GetEnabled(k));

@@ -99,7 +99,7 @@ public class PartyGameTests
     {
         TheGame.MainMenu();
         TheGame.Press(Keys.Enter);                   // the first entry: play
-        Assert.True(TheGame.Until(() => TheGame.Top<MainMenu>()?.ScreenState() == GameState.Active, 5));
+        Assert.True(TheGame.Until(() => TheGame.Active<MainMenu>(), 5));
         MainMenu players = TheGame.Top<MainMenu>();
         // The count is kept between menus: Left down to 1, then it wraps to 30 and back.
         for (int i = 0; i < 30 && TheGame.Selected(players) != "1"; i++)
@@ -113,7 +113,7 @@ public class PartyGameTests
         Assert.Equal("3", TheGame.Selected(players));
 
         TheGame.Press(Keys.Enter);
-        Assert.True(TheGame.Until(() => TheGame.Top<LevelSelectScreen>()?.ScreenState() == GameState.Active, 5));
+        Assert.True(TheGame.Until(() => TheGame.Active<LevelSelectScreen>(), 5));
         LevelSelectScreen rounds = TheGame.Top<LevelSelectScreen>();
         Assert.Equal(3, rounds.level);
         TheGame.Press(Keys.Down);
@@ -319,13 +319,13 @@ public class PartyGameTests
         GameScreen child = round.GetActiveChild();
 
         TheGame.Press(Keys.Escape);
-        Assert.True(TheGame.Until(() => TheGame.Top<MainMenuScreen>()?.ScreenState() == GameState.Active, 5));
+        Assert.True(TheGame.Until(() => TheGame.Active<MainMenuScreen>(), 5));
         TheGame.Press(Keys.Enter);                   // resume
         Assert.True(TheGame.Until(() => TheGame.Top<MainMenuScreen>() == null, 5));
         Assert.Contains(round, TheGame.Screens);
 
         TheGame.Press(Keys.Escape);
-        Assert.True(TheGame.Until(() => TheGame.Top<MainMenuScreen>()?.ScreenState() == GameState.Active, 5));
+        Assert.True(TheGame.Until(() => TheGame.Active<MainMenuScreen>(), 5));
         TheGame.Press(Keys.Down);
         TheGame.Press(Keys.Enter);                   // quit
         Assert.True(TheGame.Until(() => !TheGame.Screens.Contains(round) && !TheGame.Screens.Contains(child), 5));

@@ -137,9 +137,9 @@ public class ProfileTests
             // Main menu, last entry, then the first entry of the menu it opens.
             TheGame.Press(Keys.Up);
             TheGame.Press(Keys.Enter);
-            Assert.True(TheGame.Until(() => TheGame.Top<MainMenu2>()?.ScreenState() == GameState.Active, 5));
+            Assert.True(TheGame.Until(() => TheGame.Active<MainMenu2>(), 5));
             TheGame.Press(Keys.Enter);
-            Assert.True(TheGame.Until(() => TheGame.Top<LeaderboardScreen>()?.ScreenState() == GameState.Active, 5));
+            Assert.True(TheGame.Until(() => TheGame.Active<LeaderboardScreen>(), 5));
             LeaderboardScreen board = TheGame.Top<LeaderboardScreen>();
             Func<string> row = () => GameThread.Run(() => board.GetSelectedEntry().GetText());
 

@@ -50,7 +50,7 @@ public class QuickDrawTests
         {
             MatchScreen menu = TheGame.MainMenu();
             OpenSecondEntry(menu);
-            Assert.True(TheGame.Until(() => TheGame.Top<LevelMenu2>() is LevelMenu2 l && l.ScreenState() == GameState.Active));
+            Assert.True(TheGame.Until(() => TheGame.Active<LevelMenu2>()));
             TheGame.Press(Keys.Enter);
             Assert.True(TheGame.Until(() => TheGame.Top<FlowController>() != null));
             Assert.True(TheGame.Until(() => TheGame.Top<LevelMenu2>() == null));

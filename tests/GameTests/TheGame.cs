@@ -57,6 +57,20 @@ public static class TheGame
         Xunit.Assert.Equal(text, Selected(menu));
     }
 
+    /// <summary>
+    /// Moves down the menu to the entry with the given text key and presses Enter on it.
+    /// </summary>
+    internal static void Choose(RenderContext menu, int key)
+    {
+        Select(menu, StringLookup.Get(key));
+        Press(Keys.Enter);
+    }
+
+    /// <summary>
+    /// Whether the newest screen of this type has finished coming on.
+    /// </summary>
+    public static bool Active<T>() where T : GameScreen => Top<T>()?.ScreenState() == GameState.Active;
+
     public static void Frames(int count) { GameThread.Frames(Game, count); }
 
     public static void Press(Keys key) { GameThread.Press(Game, key); }
