@@ -96,7 +96,7 @@ sealed class LeaderboardScreen : MenuScreen
 
         SelectedIndex += toAdd;
 
-        if (SelectedIndex < 0 || SelectedIndex >= GetEntries().Count)
+        if (GetEntries().Count > 0 && (SelectedIndex < 0 || SelectedIndex >= GetEntries().Count))
         {
             HandleChange(false, Math.Sign(SelectedIndex));
             return;
@@ -196,12 +196,12 @@ sealed class LeaderboardScreen : MenuScreen
         total = supdisp * alphaMultiplier * alphaMultiplier * alphaMultiplier;
 
         spriteBatch.DrawString(sFont, string.Format("MY RECORD\n{0}'s trophies", Gamer.Gamertag), Origin + new Vector2(menuleftDisplay.X + 2, 251), total, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
-        spriteBatch.DrawString(sFont, string.Format("CURRENT\n{0} trophies", display_ShowOncesOnly ? "all" : "today's"), Origin + new Vector2(menurightDisplay.X + 2, 251), total, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
+        spriteBatch.DrawString(sFont, string.Format("CURRENT\n{0} trophies", display_ShowOncesOnly ? "today's" : "all"), Origin + new Vector2(menurightDisplay.X + 2, 251), total, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
 
         total = MainGame.Instance.AlertColor * alphaMultiplier;
 
         spriteBatch.DrawString(sFont, string.Format("MY RECORD\n{0}'s trophies", Gamer.Gamertag), Origin + new Vector2(menuleftDisplay.X, 250), total, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
-        spriteBatch.DrawString(sFont, string.Format("CURRENT\n{0} trophies", display_ShowOncesOnly ? "all" : "today's"), Origin + new Vector2(menurightDisplay.X, 250), total, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
+        spriteBatch.DrawString(sFont, string.Format("CURRENT\n{0} trophies", display_ShowOncesOnly ? "today's" : "all"), Origin + new Vector2(menurightDisplay.X, 250), total, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
     }
 
     private string GetKey(int i)
@@ -312,7 +312,7 @@ sealed class LeaderboardScreen : MenuScreen
             int oldPage = display_ShowOncesOnly ? display_PageOwn : display_PageWorld;
             if (display_ShowOncesOnly)
             {
-                display_PageOwn = Math.Min(Math.Max(0, display_PageOwn + direction), CountPagesOwn() - 1); // move page index
+                display_PageOwn = Math.Max(0, Math.Min(display_PageOwn + direction, CountPagesOwn() - 1)); // move page index
                 if (display_PageOwn == oldPage && GetEntries().Count > 0 && direction != 0)
                 {
                     SelectedIndex -= Math.Sign(direction);
@@ -322,7 +322,7 @@ sealed class LeaderboardScreen : MenuScreen
             }
             else
             {
-                display_PageWorld = Math.Min(Math.Max(0, display_PageWorld + direction), CountPagesWorld() - 1); // move page index
+                display_PageWorld = Math.Max(0, Math.Min(display_PageWorld + direction, CountPagesWorld() - 1)); // move page index
                 if (display_PageWorld == oldPage && GetEntries().Count > 0 && direction != 0)
                 {
                     SelectedIndex -= Math.Sign(direction);
@@ -335,7 +335,7 @@ sealed class LeaderboardScreen : MenuScreen
             else if (direction < 0)
             {
                 SelectedIndex = 8;
-                while (top[SelectedIndex] == null)
+                while (SelectedIndex > 0 && top[SelectedIndex] == null)
                     SelectedIndex--;
             }
         }

@@ -273,7 +273,7 @@ sealed class PresenceTracker : DrawableGameComponent
 				continue;
 			
 			sb.Append(gamer.Gamertag).Append(StringLookup.Get(-245419731));
-			(gamer.Tag as ProgressRecord).HasMedal = true;
+			(gamer.Tag as ProgressRecord).HasMedal = (gamer.Tag as ProgressRecord).IsActive = true;
 		}
 
 		if(sb.Length < 2)

@@ -53,7 +53,7 @@ sealed class ProgressRecord
 
             if (readData != null)
             {
-                if (DayOfYearOf(timeOfPlay) >= DayOfYearOf(timeNow) && timeOfPlay.Year == timeNow.Year)
+                if ((timeOfPlay - timeOfYearRestart).Date >= (timeNow - timeOfYearRestart).Date)
                 {
                     IsDirty = false;
                     CopyStatsFrom(readData, out trophyCount);
@@ -62,7 +62,7 @@ sealed class ProgressRecord
                 {
                     IsDirty = true;
                     trophyCount = Math.Max(gptp, readData.Level) + ComputeScore(readData);
-                    if (DayOfYearOf(timeOfPlay) == DayOfYearOf(timeNow) - 1)
+                    if ((timeOfPlay - timeOfYearRestart).Date == (timeNow - timeOfYearRestart).Date.AddDays(-1))
                         HasStreak = true;
                 }
             }

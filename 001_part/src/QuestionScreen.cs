@@ -277,7 +277,7 @@ sealed class QuestionScreen : GameScreen
         if (Questions.Count > 0)
             throw new Exception(StringLookup.Get(-245419638));
 
-        XmlReader xr = XmlReader.Create(StringLookup.Get(-245419599));
+        using XmlReader xr = XmlReader.Create(StringLookup.Get(-245419599));
 
         xr.ReadStartElement(StringLookup.Get(-245419681));
 

@@ -147,20 +147,23 @@ public sealed class SaveData : ISaveable
 
     public void FlushIfDirty()
     {
-        if (needSave)
+        lock (saveLock)
         {
-            using (IsolatedStorageFile storage = MainGame.GetStorage())
+            if (needSave)
             {
-                using (IsolatedStorageFileStream stream = storage.OpenFile(PresenceTracker.SaveFileName, FileMode.Create))
+                using (IsolatedStorageFile storage = MainGame.GetStorage())
                 {
-                    using (BinaryWriter writer = new BinaryWriter(stream))
+                    using (IsolatedStorageFileStream stream = storage.OpenFile(PresenceTracker.SaveFileName, FileMode.Create))
                     {
-                        WriteTo(writer);
+                        using (BinaryWriter writer = new BinaryWriter(stream))
+                        {
+                            WriteTo(writer);
+                        }
                     }
                 }
+                // Cleared only after the write finishes, so if it throws the data stays marked dirty.
+                needSave = false;
             }
-            // Cleared only after the write finishes, so if it throws the data stays marked dirty.
-            needSave = false;
         }
     }
 

@@ -31,7 +31,7 @@ public static class TextExtensions
             if ((textsize.X > destsize.X) || text[i] == '\n')
             {
                 if (lastwhitespace == -1)
-                    lastwhitespace = i - 1;
+                    lastwhitespace = line.Length > 1 ? i - 1 : i;
                 line.Remove(line.Length - ((int)i - (int)lastwhitespace), ((int)i - (int)lastwhitespace));
                 if (line[line.Length - 1] == ' ' || line[line.Length - 1] == '\n')
                     line.Remove(line.Length - 1, 1);

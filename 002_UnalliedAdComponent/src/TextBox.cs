@@ -20,7 +20,7 @@ namespace UnalliedAdComponent {
                 sb.Append(c);
                 lsize = font.MeasureString(sb) * options.Scale;
                 if (lsize.X > region.X || c == '\n') {
-                    if (lastspace == -1) lastspace = i - 1;
+                    if (lastspace == -1) lastspace = sb.Length > 1 ? i - 1 : i;
                     sb.Remove(sb.Length - (i - lastspace), i - lastspace);
                     if (sb[sb.Length-1] == ' ' || sb[sb.Length - 1] == '\n') sb.Remove(sb.Length - 1, 1);
                     lsize = font.MeasureString(sb) * options.Scale;
@@ -31,7 +31,7 @@ namespace UnalliedAdComponent {
                     else if (options.Alignment == TextAlignments.Center) pos2.X += (bounds.Right - bounds.X) / 2 - lsize.X / 2;
                     spb.DrawString(font, sb, pos2, options.Color, 0, Vector2.Zero, options.Scale, SpriteEffects.None, 0);
                     sb.Remove(0, sb.Length);
-                    pos.Y += lsize.Y * options.Scale + options.AddedLineSpacing;
+                    pos.Y += lsize.Y + options.AddedLineSpacing;
                     if (options.CutOffOverflow && pos.Y + lsize.Y > region.Y + bounds.Y) break;
                 }
             }
@@ -50,6 +50,7 @@ namespace UnalliedAdComponent {
                 Alignment = alignment;
                 Color = color;
                 AddedLineSpacing = addedLineSpacing;
+                Scale = 1;
             }
             public TextBoxOptions() {
                 CutOffOverflow = false;

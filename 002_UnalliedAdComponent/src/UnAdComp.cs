@@ -129,6 +129,7 @@ namespace UnalliedAdComponent {
                     }
                     else {
                         DisplayState = DisplayState.Closed;
+                        if (OnClose != null) OnClose(this, EventArgs.Empty);
                     }
                 }
                 else if (inputEnter) {
@@ -137,7 +138,7 @@ namespace UnalliedAdComponent {
                         SsIx = (Ads[SelectedIndex].GetScreenCount() > 0) ? 0 : -1;
                         ssNext = ScreenshotTime;
                     }
-                    else if (DisplayState == DisplayState.Detail) {
+                    else if (DisplayState == DisplayState.Detail && SsIx >= 0) {
                         DisplayState = DisplayState.Screenshots;
                     }
                 }

@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using UnalliedAdComponent;
@@ -29,10 +32,28 @@ public class AdBrowserTests
         GameThread.Press(game, Keys.Escape);
         Assert.Equal(DisplayState.Main, comp.DisplayState);
 
+        // An ad with box art and no screenshots: select in its detail view keeps the detail view.
+        string folder = Directory.CreateTempSubdirectory().FullName;
+        File.Copy(Path.Combine(game.Content.RootDirectory, "_3D-box.xnb"), Path.Combine(folder, "_3D-box.xnb"));
+        UnAdComp bare = GameThread.Run(() => new UnAdComp(game, null, new[] { new UnAd(new ContentManager(game.Services, folder), "t", "_3D-", "s", "l") }, comp.Font, null));
+        GameTime time = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0));
+        foreach (Keys[] held in new[] { new Keys[0], new[] { Keys.Enter }, new Keys[0], new[] { Keys.Enter } })
+        {
+            GameThread.Hold(held);
+            GameThread.Run(() => bare.Update(time));
+        }
+        GameThread.Hold();
+        Assert.Equal(DisplayState.Detail, bare.DisplayState);
+        GameThread.Run(() => bare.Draw(time));
+        Directory.Delete(folder, true);
+
         bool exiting = false;
+        int closed = 0;
         game.Exiting += (s, e) => exiting = true;
+        comp.OnClose += (s, e) => closed++;
         GameThread.Press(game, Keys.Escape);
         Assert.True(exiting);
+        Assert.Equal(1, closed);
         Assert.DoesNotContain(comp, game.Components);
     }
 }

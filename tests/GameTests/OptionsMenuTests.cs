@@ -4,9 +4,11 @@ using System.IO.IsolatedStorage;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Xunit;
+using UnalliedAdComponent;
 
 /// <summary>
 /// The options menu (MainMenu2), opened from the main menu's last entry, and the deck editor behind it.
@@ -81,6 +83,40 @@ public class OptionsMenuTests
         Assert.True(TheGame.Until(() => record.HasRibbon, 7));
         TheGame.Press(Keys.Escape);
         Assert.True(TheGame.Until(() => OnTop<MainMenu2>() && TheGame.Top<ActiveScreen>() == null, 5));
+    }
+
+    /// <summary>
+    /// Draws the text with the ad browser's text box onto white and returns the rows that got ink.
+    /// </summary>
+    static int[] InkRows(SpriteFont font, string text, TextBox.TextBoxOptions options) => GameThread.Run(() =>
+    {
+        GraphicsDevice device = TheGame.Game.GraphicsDevice;
+        using RenderTarget2D target = new RenderTarget2D(device, 300, 200);
+        device.SetRenderTarget(target);
+        device.Clear(Color.White);
+        SpriteBatch batch = new SpriteBatch(device);
+        batch.Begin();
+        batch.DrawTextBox(font, text, new Rectangle(0, 0, 300, 200), options);
+        batch.End();
+        device.SetRenderTarget(null);
+        Color[] pixels = new Color[300 * 200];
+        target.GetData(pixels);
+        return Enumerable.Range(0, 200).Where(y => Enumerable.Range(0, 300).Any(x => pixels[y * 300 + x].R < 128)).ToArray();
+    });
+
+    [Fact]
+    public void AdTextBoxDrawsAtItsScaleAndSpacesLinesByTheScaledHeight()
+    {
+        SpriteFont font = GameThread.Run(() => TheGame.Game.Content.Load<SpriteFont>(@"SpriteFonts\LucidaSans_12"));
+        // Options built with the four values draw at full size.
+        int[] one = InkRows(font, "A", new TextBox.TextBoxOptions(false, TextAlignments.Left, Color.Black, 0));
+        Assert.NotEmpty(one);
+
+        // At double size the second line starts one scaled line height below the first.
+        TextBox.TextBoxOptions twice = new TextBox.TextBoxOptions { Scale = 2 };
+        int[] single = InkRows(font, "A", twice), two = InkRows(font, "A\nA", twice);
+        float advance = (two.Last() - two.First()) - (single.Last() - single.First());
+        Assert.InRange(advance, font.MeasureString("A").Y * 2 - 1, font.MeasureString("A").Y * 2 + 1);
     }
 
     [Fact]

@@ -116,6 +116,19 @@ public class ProfileTests
         });
     }
 
+    /// <summary>
+    /// Main menu, last entry, then the first entry of the menu it opens.
+    /// </summary>
+    static LeaderboardScreen OpenLeaderboard()
+    {
+        TheGame.Press(Keys.Up);
+        TheGame.Press(Keys.Enter);
+        Assert.True(TheGame.Until(() => TheGame.Active<MainMenu2>(), 5));
+        TheGame.Press(Keys.Enter);
+        Assert.True(TheGame.Until(() => TheGame.Active<LeaderboardScreen>(), 5));
+        return TheGame.Top<LeaderboardScreen>();
+    }
+
     [Fact]
     public void LeaderboardPagesJumpsToTheOwnRowSwitchesViewAndCloses()
     {
@@ -134,13 +147,7 @@ public class ProfileTests
                     store.SaveToSlot(0, new SaveSlot("p7 board " + i, 1000000 + i), null);
             });
 
-            // Main menu, last entry, then the first entry of the menu it opens.
-            TheGame.Press(Keys.Up);
-            TheGame.Press(Keys.Enter);
-            Assert.True(TheGame.Until(() => TheGame.Active<MainMenu2>(), 5));
-            TheGame.Press(Keys.Enter);
-            Assert.True(TheGame.Until(() => TheGame.Active<LeaderboardScreen>(), 5));
-            LeaderboardScreen board = TheGame.Top<LeaderboardScreen>();
+            LeaderboardScreen board = OpenLeaderboard();
             Func<string> row = () => GameThread.Run(() => board.GetSelectedEntry().GetText());
 
             Assert.Equal("Trophies world", board.GetMenuTitle());
@@ -174,6 +181,38 @@ public class ProfileTests
         finally
         {
             TheGame.Paid(false);
+        }
+    }
+
+    [Fact]
+    public void AnEmptyLeaderboardTakesEveryKeyAndEscapeCloses()
+    {
+        TheGame.Paid(true);
+        TheGame.MainMenu();
+        SignedInGamer gamer = Player;
+        SaveData store = TheGame.Game.GetTracker().Store;
+        try
+        {
+            GameThread.Run(() =>
+            {
+                if (!(gamer.Tag is ProgressRecord))
+                    TheGame.Game.GetTracker().HandleNewGamer(gamer);
+                store.ResetPacketState();
+            });
+
+            LeaderboardScreen board = OpenLeaderboard();
+            Assert.Null(GameThread.Run(() => board.GetSelectedEntry()));
+            foreach (Keys key in new[] { Keys.Up, Keys.Left, Keys.Down, Keys.Right, Keys.X, Keys.Y, Keys.Left })
+                TheGame.Press(key);
+            Assert.Equal("Trophies today", board.GetMenuTitle());
+
+            TheGame.Press(Keys.Escape);
+            Assert.True(TheGame.Until(() => TheGame.Top<LeaderboardScreen>() == null, 5));
+        }
+        finally
+        {
+            TheGame.Paid(false);
+            GameThread.Run(() => store.SaveToSlot(0, new SaveSlot(gamer.Gamertag, ((ProgressRecord)gamer.Tag).Level), null));
         }
     }
 
