@@ -94,7 +94,7 @@ public class OptionsMenuTests
         using RenderTarget2D target = new RenderTarget2D(device, 300, 200);
         device.SetRenderTarget(target);
         device.Clear(Color.White);
-        SpriteBatch batch = new SpriteBatch(device);
+        using SpriteBatch batch = new SpriteBatch(device);
         batch.Begin();
         batch.DrawTextBox(font, text, new Rectangle(0, 0, 300, 200), options);
         batch.End();
@@ -109,8 +109,7 @@ public class OptionsMenuTests
     {
         SpriteFont font = GameThread.Run(() => TheGame.Game.Content.Load<SpriteFont>(@"SpriteFonts\LucidaSans_12"));
         // Options built with the four values draw at full size.
-        int[] one = InkRows(font, "A", new TextBox.TextBoxOptions(false, TextAlignments.Left, Color.Black, 0));
-        Assert.NotEmpty(one);
+        Assert.NotEmpty(InkRows(font, "A", new TextBox.TextBoxOptions(false, TextAlignments.Left, Color.Black, 0)));
 
         // At double size the second line starts one scaled line height below the first.
         TextBox.TextBoxOptions twice = new TextBox.TextBoxOptions { Scale = 2 };
