@@ -8,12 +8,12 @@ public sealed partial class CountdownScreen
         /// <summary>
         /// Side of the racer, true for the left one.
         /// </summary>
-        private bool sh()
+        private bool IsLeft()
         {
             return isLeft;
         }
 
-        private void sh(bool left)
+        private void SetLeft(bool left)
         {
             isLeft = left;
         }
@@ -21,7 +21,7 @@ public sealed partial class CountdownScreen
         /// <summary>
         /// Direction the racer drifts.
         /// </summary>
-        private void sh(ay value)
+        private void SetDirection(DriftDirection value)
         {
             direction = value;
         }
@@ -29,7 +29,7 @@ public sealed partial class CountdownScreen
         /// <summary>
         /// Laps played so far; the racer drifts faster with each.
         /// </summary>
-        private void sh(int lapCount)
+        private void SetLaps(int lapCount)
         {
             laps = lapCount;
         }
@@ -38,7 +38,7 @@ public sealed partial class CountdownScreen
         /// Drifts the racer away from where it is steered, turning to a new direction
         /// (picked by TurnWeights) after a random time between MinTurnTime and MaxTurnTime.
         /// </summary>
-        public void sh(GameTime gameTime)
+        public void Update(GameTime gameTime)
         {
             turnTimer -= gameTime.ElapsedGameTime;
             if (turnTimer <= TimeSpan.Zero)
@@ -53,16 +53,16 @@ public sealed partial class CountdownScreen
                     pick -= TurnWeights[i];
                     i++;
                 }
-                this.sh((ay)(i + 1));
+                this.SetDirection((DriftDirection)(i + 1));
             }
 
             Vector2 drift = Vector2.Zero;
             switch (direction)
             {
-                case ay.Up: drift = -Vector2.UnitY; break;
-                case ay.Down: drift = Vector2.UnitY; break;
-                case ay.Left: drift = -Vector2.UnitX; break;
-                case ay.Right: drift = Vector2.UnitX; break;
+                case DriftDirection.Up: drift = -Vector2.UnitY; break;
+                case DriftDirection.Down: drift = Vector2.UnitY; break;
+                case DriftDirection.Left: drift = -Vector2.UnitX; break;
+                case DriftDirection.Right: drift = Vector2.UnitX; break;
             }
 
             Position += drift * (40 + 5 * laps) * (float)gameTime.ElapsedGameTime.TotalSeconds;

@@ -267,7 +267,7 @@ public sealed partial class CountdownScreen : GameScreen
             Boolean allOnTarget = true; int i;
             for (i = 0; i < GetRacers().Length; i++)
             {
-                GetRacers()[i].sh(gameTime);
+                GetRacers()[i].Update(gameTime);
                 if (!this.IsOnTarget(GetRacers()[i])) { allOnTarget = false; }
             }
 
@@ -411,15 +411,15 @@ public sealed partial class CountdownScreen : GameScreen
 
         private int laps;
 
-        private ay direction;
+        private DriftDirection direction;
 
         private static readonly float[] TurnWeights = new float[] { 0.25f, 0.20f, 0.30f, 0.25f };
 
         public Racer(bool left, int lapCount)
         {
-            this.sh(left); this.sh(ay.None); this.sh(lapCount);
+            this.SetLeft(left); this.SetDirection(DriftDirection.None); this.SetLaps(lapCount);
 
-            if (sh() == false)
+            if (IsLeft() == false)
             {
                 Position = MainGame.Instance.GetCenter() * 1.5f;
             }

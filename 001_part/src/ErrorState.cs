@@ -29,9 +29,9 @@ public partial class ErrorState : GameScreen {
     private string message;
     private string caption;
     public ErrorState(string titleText, string messageText, string captionText) {
-        dk(titleText);
-        dl(messageText);
-        dm(captionText);
+        SetTitle(titleText);
+        SetMessage(messageText);
+        SetCaption(captionText);
         SetTransitionOnTime(System.TimeSpan.FromMilliseconds(400));
         SetTransitionOffTime(System.TimeSpan.FromMilliseconds(160));
         SetIsPopup(true);
@@ -62,15 +62,15 @@ public partial class ErrorState : GameScreen {
         }
     }
 
-    public void dk(string value) {
+    public void SetTitle(string value) {
         title = value;
     }
 
-    public void dl(string value) {
+    public void SetMessage(string value) {
         message = value;
     }
 
-    public void dm(string value) {
+    public void SetCaption(string value) {
         caption = value;
     }
 

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
 /// <summary>
-/// Short vibration pulses on the gamepads. tr(Game) is called once at start-up and adds the
+/// Short vibration pulses on the gamepads. Initialize(Game) is called once at start-up and adds the
 /// component that stops each pulse when its time is up.
 /// </summary>
 static class Haptics
@@ -11,7 +11,7 @@ static class Haptics
 	static readonly TimeSpan PulseLength = TimeSpan.FromMilliseconds(150);
 	static readonly TimeSpan[] remaining = new TimeSpan[4];
 
-	public static void tr(Game game)
+	public static void Initialize(Game game)
 	{
 		game.Components.Add(new PulseTimer(game));
 	}

@@ -87,7 +87,7 @@ public sealed partial class MainGame : Game
 		Components.Add (host);
 		Components.Add (new Microsoft.Xna.Framework.GamerServices.GamerServicesComponent (this));
 		Components.Add (tracker = new PresenceTracker ());
-		Haptics.tr (this);
+		Haptics.Initialize (this);
 		SetState (GameState2.Opening);
 		for (int i = 0; i < 9; i++)
 			for (int j = 0; j < 16; j++)
@@ -99,17 +99,17 @@ public sealed partial class MainGame : Game
 		GamerContext context = new GamerContext ();
 		if (Instance.GetTracker () == null || Instance.GetTracker ().GetMonitor () == null)
 			return;
-		var gc = Instance.GetTracker ().GetMonitor ().yy ();
+		var gc = Instance.GetTracker ().GetMonitor ().GetGamer ();
 		context.Gamer = Gamer.SignedInGamers[Instance.ActivePlayer];
 		if (context.Gamer == null)
 			return;
-		if (Instance.GetTracker ().GetMonitor ().us () || (object)gc == (object)context.Gamer && Instance.GetTracker ().GetMonitor ().Enabled)
+		if (Instance.GetTracker ().GetMonitor ().IsSyncing () || (object)gc == (object)context.Gamer && Instance.GetTracker ().GetMonitor ().Enabled)
 			return;
 		if (context.Gamer.Tag != null && !(context.Gamer.Tag is ProgressRecord))
 			Instance.GetTracker ().HandleNewGamer (context.Gamer);
 		if (context.Gamer.Tag == null || !context.Gamer.Privileges.AllowOnlineSessions || !force && (object)gc != (object)context.Gamer && Instance.GetTracker ().GetMonitor ().Enabled)
 			return;
-		Instance.GetTracker ().GetMonitor ().Register (new Callback (context.oy), false);
+		Instance.GetTracker ().GetMonitor ().Register (new Callback (context.OnSyncFinished), false);
 	}
 
 	public SpriteBatch GetSpriteBatch ()
@@ -247,7 +247,7 @@ public sealed partial class MainGame : Game
 			for (i = 0; i < rowPositions.Length; i++)
 			{
 				DrawSpinnerRow ((int)rowPositions [i].Y + 165, gameTime, 1.31f * ((i == 1) ? -1f : 1f));
-				DrawRow ((am)i, (int)rowPositions [i].Y + 165, 1400, (i == 1) ? (-150) : 10, 2f + 0.5f * i, gameTime);
+				DrawRow ((MenuRow)i, (int)rowPositions [i].Y + 165, 1400, (i == 1) ? (-150) : 10, 2f + 0.5f * i, gameTime);
 			}
 			DrawStreak (gameTime, rowPositions [1] + new Vector2 (150f, -30f), gameTime.TotalGameTime.Seconds / 2);
 			for (j = 0; j < 5; j++)
@@ -363,7 +363,7 @@ public sealed partial class MainGame : Game
 		}
 	}
 
-	private void DrawRow(am type, int yPos, int width, int advantageWidth, float changesPerSec, GameTime gameTime)
+	private void DrawRow(MenuRow type, int yPos, int width, int advantageWidth, float changesPerSec, GameTime gameTime)
 	{
 		Texture2D t = rowTextures [(int)type];
 		Vector2 origin = new Vector2 (t.Width / 2, t.Height);
@@ -406,10 +406,10 @@ public sealed partial class MainGame : Game
 		}
 		for (int i = 0; i < 55; i++)
 		{
-			if (clouds [i].pe (gt) >= 1f)
+			if (clouds [i].GetProgress (gt) >= 1f)
 				clouds [i] = new Cloud (gt, TimeSpan.Zero);
 			else
-				clouds [i].pe (gt, off);
+				clouds [i].Draw (gt, off);
 		}
 	}
 
@@ -417,7 +417,7 @@ public sealed partial class MainGame : Game
 	{
 		public SignedInGamer Gamer;
 
-		public void oy ()
+		public void OnSyncFinished ()
 		{
 			Instance.GetTracker ().QueueGamerStatus (Gamer.PlayerIndex);
 		}
@@ -442,14 +442,14 @@ public sealed partial class MainGame : Game
 		public static readonly TimeSpan Lifetime = TimeSpan.FromSeconds (5.0);
 		public static readonly Vector2[] Origins = new Vector2[] { new Vector2 (610f, 220f), new Vector2 (740f, 220f) };
 
-		public float pe (GameTime gameTime)
+		public float GetProgress (GameTime gameTime)
 		{
 			return (float)((gameTime.TotalGameTime - startTime).TotalSeconds / Lifetime.TotalSeconds);
 		}
 
-		public void pe (GameTime gameTime, Vector2 off)
+		public void Draw (GameTime gameTime, Vector2 off)
 		{
-			float progress = pe (gameTime);
+			float progress = GetProgress (gameTime);
 			if (progress < 0f)
 				return;
 			Texture2D texture = MainGame.Instance.spareTexture;

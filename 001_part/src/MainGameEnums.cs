@@ -1,7 +1,7 @@
 /// <summary>
 /// The three rows MainGame draws behind the main menu, one texture each (rowTextures).
 /// </summary>
-internal enum am
+internal enum MenuRow
 {
 	Top = 0,
 	Middle = 1,

@@ -2,7 +2,7 @@
  * Menu screen with a centred panel. Entries and title are placed at fixed offsets from Origin, and
  * the selected entry's description is shown as wrapped text with a soft shadow. Title and entry
  * fonts are static and loaded once for all menu screens. Select, cancel and navigation play
- * sounds, and select and cancel also call Haptics.tr for the active player. Three virtual hooks
+ * sounds, and select and cancel also call Haptics.Pulse for the active player. Three virtual hooks
  * let subclasses turn each sound off.
  */
 using Microsoft.Xna.Framework;

@@ -33,7 +33,7 @@ internal enum BatState
 /// <summary>
 /// The drift of a CountdownScreen racer, None when it stands still.
 /// </summary>
-internal enum ay
+internal enum DriftDirection
 {
 	None = 0,
 	Up,

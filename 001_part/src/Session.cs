@@ -41,12 +41,12 @@ public sealed class Session : GameComponent
         StartSync();
     }
 
-    public bool us()
+    public bool IsSyncing()
     {
         return syncing;
     }
 
-    public SignedInGamer yy()
+    public SignedInGamer GetGamer()
     {
         return gamer;
     }

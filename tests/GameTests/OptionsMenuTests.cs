@@ -140,7 +140,7 @@ public class OptionsMenuTests
         Session session = TheGame.Game.GetTracker().GetMonitor();
         bool exited = false, stillSyncing = true, stillEnabled = true;
         // The test's game is kept: its exit is cancelled once it is seen.
-        EventHandler<ExitingEventArgs> exiting = (s, e) => { exited = true; stillSyncing = session.us(); stillEnabled = session.Enabled; e.Cancel = true; };
+        EventHandler<ExitingEventArgs> exiting = (s, e) => { exited = true; stillSyncing = session.IsSyncing(); stillEnabled = session.Enabled; e.Cancel = true; };
         GameThread.Run(() => { session.Enabled = true; TheGame.Game.Exiting += exiting; });
         try
         {

@@ -74,8 +74,8 @@ public class ProfileTests
         Assert.Equal(level, record.Level);
         Assert.Equal(level, GameThread.Run(() => StoredTrophies(tracker.Store, gamer.Gamertag)));
         Assert.True(GameThread.Run(() => tracker.GetMonitor().Enabled));
-        Assert.Same(gamer, GameThread.Run(() => tracker.GetMonitor().yy()));
-        Assert.True(TheGame.Until(() => !tracker.GetMonitor().us(), 5));
+        Assert.Same(gamer, GameThread.Run(() => tracker.GetMonitor().GetGamer()));
+        Assert.True(TheGame.Until(() => !tracker.GetMonitor().IsSyncing(), 5));
 
         // The Store was written to its file and reads back with the new level.
         GameThread.Run(() =>
@@ -101,14 +101,14 @@ public class ProfileTests
             count = tracker.Store.GetItemCount(0);
             TheGame.Game.ActivePlayer = PlayerIndex.One;
             session.Register(() => called = true, true);
-            Assert.True(session.us());
-            Assert.Same(Player, session.yy());
+            Assert.True(session.IsSyncing());
+            Assert.Same(Player, session.GetGamer());
         });
 
         Assert.True(TheGame.Until(() => called, 5));
         GameThread.Run(() =>
         {
-            Assert.False(session.us());
+            Assert.False(session.IsSyncing());
             Assert.False(session.Enabled);
             // What came back over the network was this console's own Store: nothing lost or doubled.
             Assert.Equal(count, tracker.Store.GetItemCount(0));
