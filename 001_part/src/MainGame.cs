@@ -99,15 +99,15 @@ public sealed partial class MainGame : Game
 		GamerContext context = new GamerContext ();
 		if (Instance.GetTracker () == null || Instance.GetTracker ().GetMonitor () == null)
 			return;
-		var gc = Instance.GetTracker ().GetMonitor ().GetGamer ();
+		var sessionGamer = Instance.GetTracker ().GetMonitor ().GetGamer ();
 		context.Gamer = Gamer.SignedInGamers[Instance.ActivePlayer];
 		if (context.Gamer == null)
 			return;
-		if (Instance.GetTracker ().GetMonitor ().IsSyncing () || (object)gc == (object)context.Gamer && Instance.GetTracker ().GetMonitor ().Enabled)
+		if (Instance.GetTracker ().GetMonitor ().IsSyncing () || sessionGamer == context.Gamer && Instance.GetTracker ().GetMonitor ().Enabled)
 			return;
 		if (context.Gamer.Tag != null && !(context.Gamer.Tag is ProgressRecord))
 			Instance.GetTracker ().HandleNewGamer (context.Gamer);
-		if (context.Gamer.Tag == null || !context.Gamer.Privileges.AllowOnlineSessions || !force && (object)gc != (object)context.Gamer && Instance.GetTracker ().GetMonitor ().Enabled)
+		if (context.Gamer.Tag == null || !context.Gamer.Privileges.AllowOnlineSessions || !force && sessionGamer != context.Gamer && Instance.GetTracker ().GetMonitor ().Enabled)
 			return;
 		Instance.GetTracker ().GetMonitor ().Register (new Callback (context.OnSyncFinished), false);
 	}

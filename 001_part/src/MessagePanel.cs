@@ -12,7 +12,7 @@ sealed class MessagePanel : ErrorState
 		Size = TitleFont.MeasureString(caption) + (Vector2.One * 60);
 		Size.Y += 100;
 
-		m_rArea = new Rectangle(30, 30, (int)Size.X, (int)Size.Y + 0);
+		m_rArea = new Rectangle(30, 30, (int)Size.X, (int)Size.Y);
 	}
 
 

@@ -110,9 +110,8 @@ sealed class ProgressRecord
 
     public void Save(BinaryWriter s)
     {
-        BinaryWriter writer = s;
         DateTime date = lastTimeTrophyCollected = DateTime.Now.ToUniversalTime();
-        writer.Write(date.Ticks);
+        s.Write(date.Ticks);
         s.Write(Level);
         s.Write(Coins);
         s.Write(Gems);

@@ -220,9 +220,8 @@ sealed class QuestionScreen : GameScreen
         Vector2 location;
         float pulse;
         Rectangle target, small;
-        TimeSpan temp_ = QuestionScreen.TimeLimit;
         // reverse stopwatch--the full time until the timer has started
-        stopwatch = (float)(temp_.TotalSeconds - (startTime == TimeSpan.Zero ? 0 : (gameTime.TotalGameTime - startTime).TotalSeconds));
+        stopwatch = (float)(QuestionScreen.TimeLimit.TotalSeconds - (startTime == TimeSpan.Zero ? 0 : (gameTime.TotalGameTime - startTime).TotalSeconds));
 
         tiny = col * (0.5f * (1f - GetTransitionPosition()));
         for (counter = 0; counter < 17; counter++)

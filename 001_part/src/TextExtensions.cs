@@ -32,7 +32,7 @@ public static class TextExtensions
             {
                 if (lastwhitespace == -1)
                     lastwhitespace = line.Length > 1 ? i - 1 : i;
-                line.Remove(line.Length - ((int)i - (int)lastwhitespace), ((int)i - (int)lastwhitespace));
+                line.Remove(line.Length - (i - lastwhitespace), i - lastwhitespace);
                 if (line[line.Length - 1] == ' ' || line[line.Length - 1] == '\n')
                     line.Remove(line.Length - 1, 1);
                 textsize = font.MeasureString(line);

@@ -71,8 +71,7 @@ sealed class TitleScreen : GameScreen
 		{
 			if (GetTransitionOnTime() > GetTransitionOffTime())
 			{
-				TimeSpan stuff = GetTransitionOnTime();
-				if (stuff.TotalSeconds * GetTransitionPosition() > GetTransitionOffTime().TotalSeconds)
+				if (GetTransitionOnTime().TotalSeconds * GetTransitionPosition() > GetTransitionOffTime().TotalSeconds)
 					alpha = 0;
 				else
 					alpha = (byte)(0x100 * (1.0 - ((GetTransitionOnTime().TotalSeconds * GetTransitionPosition()) / GetTransitionOffTime().TotalSeconds)));
