@@ -82,8 +82,8 @@ public sealed class ComponentHost : DrawableGameComponent
         foreach (GameScreen x in MenuOptions)
             TempList.Add(x);
 
-        bool activePlayer = !Game.IsActive;
-        bool stopUpdate = false;
+        bool otherScreenHasFocus = !Game.IsActive;
+        bool coveredByOtherScreen = false;
 
         // This parses the list from the end (so that it can remove from a list without breaking)
         GameScreen CurrentItem;
@@ -92,17 +92,17 @@ public sealed class ComponentHost : DrawableGameComponent
             CurrentItem = TempList[TempList.Count - 1];
             TempList.RemoveAt(TempList.Count - 1);
 
-            CurrentItem.Update(gameTime, activePlayer, stopUpdate);
+            CurrentItem.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 
             if (CurrentItem.ScreenState() == GameState.TransitionOn || CurrentItem.ScreenState() == GameState.Active)
             {
-                if (!activePlayer)
+                if (!otherScreenHasFocus)
                 {
                     CurrentItem.HandleInput(input);
-                    activePlayer = true;
+                    otherScreenHasFocus = true;
                 }
                 if (!CurrentItem.IsPopup())
-                    stopUpdate = true;
+                    coveredByOtherScreen = true;
             }
         }
         if (ConsoleDebug)
@@ -130,7 +130,7 @@ public sealed class ComponentHost : DrawableGameComponent
     public void AddComponent(GameScreen menu)
     {
         menu.SetDrawableMenu(this);
-        menu.SetDisplay(false);
+        menu.SetIsExiting(false);
         if (isLoaded)
             menu.LoadContent();
         MenuOptions.Add(menu);

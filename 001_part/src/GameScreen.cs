@@ -31,7 +31,7 @@ public abstract partial class GameScreen {
     protected void SetIsPopup(bool value) { isPopup = value; }
     public GameState ScreenState() { return screenState; }
     public bool IsExiting() { return isExiting; }
-    public void SetDisplay(bool exiting) { isExiting = exiting; }
+    public void SetIsExiting(bool exiting) { isExiting = exiting; }
     public ComponentHost GetDrawableMenu() { return componentHost; }
     public void SetDrawableMenu(ComponentHost host) { componentHost = host; }
 

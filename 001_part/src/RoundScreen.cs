@@ -155,9 +155,9 @@ partial class RoundScreen : GameScreen
 		base.LoadContent();
 	}
 
-	public override void Update(GameTime gameTime, bool activePlayer, bool stopUpdate)
+	public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
 	{
-		base.Update(gameTime, activePlayer, stopUpdate);
+		base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 		if (IsExiting())
 		{
 			QuestionScreen.NeedsRebuild = true;
