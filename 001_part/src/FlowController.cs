@@ -9,7 +9,7 @@ using Microsoft.Xna.Framework.Input;
 
 sealed class FlowController : RoundScreen
 {
-	public FlowController(int hiscore) : base(0, hiscore, 0, false, false)
+	public FlowController(int rounds) : base(0, rounds, 0, false, false)
 	{
 	}
 

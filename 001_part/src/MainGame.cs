@@ -65,7 +65,7 @@ public sealed partial class MainGame : Game
 	private readonly Vector2 slotOffset = new Vector2 (220f, 15f);
 	private readonly Vector2 slotSpacing = Vector2.One * 25f;
 	private Texture2D openingBackground;
-	private Texture2D spareTexture;
+	private Texture2D cloudTexture;
 	private readonly TimeSpan slideDuration = TimeSpan.FromSeconds (5.0);
 	private Vector2 slideStart = new Vector2 (-200f, 800f);
 	private Texture2D titleTexture;
@@ -185,7 +185,7 @@ public sealed partial class MainGame : Game
 		rowTextures[0] = Content.Load<Texture2D> (StringLookup.Get (-245417894));
 		rowTextures[1] = Content.Load<Texture2D> (StringLookup.Get (-245417918));
 		rowTextures[2] = Content.Load<Texture2D> (StringLookup.Get (-245417866));
-		spareTexture = Content.Load<Texture2D> (StringLookup.Get (-245417881));
+		cloudTexture = Content.Load<Texture2D> (StringLookup.Get (-245417881));
 		titleTexture = Content.Load<Texture2D> (StringLookup.Get (-245417966));
 		titleBackground = Content.Load<Texture2D> (StringLookup.Get (-245417972));
 		openingBackground = Content.Load<Texture2D> (StringLookup.Get (-245417923));
@@ -341,12 +341,12 @@ public sealed partial class MainGame : Game
 			}
 	}
 
-	private void DrawColumn(int y)
+	private void DrawColumn(int x)
 	{
 		int width = columnTexture.Width;
 		int height = columnTexture.Height;
 		for (int h = 0; h <= GetHeight () + height; h += height)
-			GetSpriteBatch ().Draw (columnTexture, new Vector2 (y - width / 2f, h - height / 2f), Color.White);
+			GetSpriteBatch ().Draw (columnTexture, new Vector2 (x - width / 2f, h - height / 2f), Color.White);
 	}
 
 	private void DrawSpinnerRow(int y, GameTime gt, float speed)
@@ -452,7 +452,7 @@ public sealed partial class MainGame : Game
 			float progress = GetProgress (gameTime);
 			if (progress < 0f)
 				return;
-			Texture2D texture = MainGame.Instance.spareTexture;
+			Texture2D texture = MainGame.Instance.cloudTexture;
 			Vector2 center = new Vector2 (texture.Width / 2f, texture.Height / 2f);
 			Vector2 position = Vector2.Lerp (origin, target, progress) + off;
 			MainGame.Instance.GetSpriteBatch ().Draw (texture, position, null, Color.White * (1f - progress), 0f, center, MathHelper.Lerp (0.5f, 1.5f, progress), SpriteEffects.None, 0f);

@@ -29,7 +29,7 @@ sealed class ProgressRecord
     public bool HasCup;
     public bool HasStreak;
 
-    public ProgressRecord(string user, int gptp, IsolatedStorageFile isolatedStorage)
+    public ProgressRecord(string user, int highscore, IsolatedStorageFile isolatedStorage)
     {
         string path = string.Format(PresenceTracker.GamerFileFormat, user);
         int trophyCount = 0;
@@ -61,16 +61,16 @@ sealed class ProgressRecord
                 else
                 {
                     IsDirty = true;
-                    trophyCount = Math.Max(gptp, readData.Level) + ComputeScore(readData);
+                    trophyCount = Math.Max(highscore, readData.Level) + ComputeScore(readData);
                     if ((timeOfPlay - timeOfYearRestart).Date == (timeNow - timeOfYearRestart).Date.AddDays(-1))
                         HasStreak = true;
                 }
             }
         }
 
-        Level = Math.Max(gptp, trophyCount);
+        Level = Math.Max(highscore, trophyCount);
         Name = user;
-        IsDirty = IsDirty && Level > gptp;
+        IsDirty = IsDirty && Level > highscore;
 
         if (IsDirty == true)
         {

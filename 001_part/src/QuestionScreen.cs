@@ -148,9 +148,9 @@ sealed class QuestionScreen : GameScreen
     /// </summary>
     public override void HandleInput(InputState input)
     {
-        TimeSpan gestationalAge = MainGame.Instance.CurrentTime.TotalGameTime - startTime;
+        TimeSpan elapsed = MainGame.Instance.CurrentTime.TotalGameTime - startTime;
 
-        if (gestationalAge.TotalSeconds < QuestionScreen.TimeLimit.TotalSeconds * 0.75 && this.skipsLeft > 0)
+        if (elapsed.TotalSeconds < QuestionScreen.TimeLimit.TotalSeconds * 0.75 && this.skipsLeft > 0)
             if (input.IsButtonPressed(Buttons.A, MainGame.Instance.ActivePlayer) || input.IsKeyPressed(Keys.A))
             {
                 startTime -= TimeSpan.FromSeconds(1.1);

@@ -48,27 +48,27 @@ public sealed class SaveData : ISaveable
 
     public bool HasValue(int gamerIndex, string name)
     {
-        return ags[gamerIndex].IsAchievementComplete(name);
+        return ags[gamerIndex].Contains(name);
     }
 
     public void SetValues(int gamerIndex, int achievement, SaveSlot[] achievements)
     {
-        ags[gamerIndex].AchievementAchieved(achievement, achievements);
+        ags[gamerIndex].FillPage(achievement, achievements);
     }
 
     public void SetValuesForGamer(int gamerIndex, int achievement, SaveSlot[] achievements, SignedInGamer sigin)
     {
-        ags[gamerIndex].AchievementAchieved(achievement, achievements, sigin);
+        ags[gamerIndex].FillPage(achievement, achievements, sigin);
     }
 
     public int FindIndex(int gamerIndex, SaveSlot[] names, string sigin)
     {
-        return ags[gamerIndex].AchievementsComplete(names, sigin);
+        return ags[gamerIndex].FillPageHolding(names, sigin);
     }
 
     public int FindIndexForGamer(int gamerIndex, SaveSlot[] names, SignedInGamer sigin)
     {
-        return ags[gamerIndex].AchievementsComplete(names, sigin);
+        return ags[gamerIndex].FillPageHolding(names, sigin);
     }
 
     public void WriteTo(BinaryWriter writer)
@@ -85,9 +85,9 @@ public sealed class SaveData : ISaveable
     {
         lock (saveLock)
         {
-            // A save and a NewAchievement notice happen only when the slot reports the achievement
-            // complete and a session is given.
-            if (ags[gamerIndex].IsAchievementComplete(achievement) && profile != null)
+            // A save and a NewAchievement notice happen only when Add changes the slot's list and
+            // a session is given.
+            if (ags[gamerIndex].Add(achievement) && profile != null)
             {
                 using (IsolatedStorageFile storage = MainGame.GetStorage())
                 {
@@ -122,12 +122,12 @@ public sealed class SaveData : ISaveable
 
     public int GetItemCount(int index)
     {
-        return ags[index].PacketSize();
+        return ags[index].Count();
     }
 
     public int GetItemCountForGamer(int index, SignedInGamer sigin)
     {
-        return ags[index].PacketSize(sigin);
+        return ags[index].Count(sigin);
     }
 
     public void ResetPacketState()
@@ -202,10 +202,10 @@ public sealed class SaveData : ISaveable
         while (true)
         {
             SaveSlot2 ag = ags[currentGamer];
-            // NoDataToSend returns the next achievement index to resume from, or -1 once this
+            // WriteEntry returns the next achievement index to resume from, or -1 once this
             // gamer has nothing left. For example, with two gamers, gamer 1 returning -1 moves
             // currentGamer to 2, ends the loop, and writes the 85 marker.
-            currentAchievement = ag.NoDataToSend(writer, currentGamer, currentAchievement);
+            currentAchievement = ag.WriteEntry(writer, currentGamer, currentAchievement);
             if (currentAchievement > -1)
             {
                 return false;

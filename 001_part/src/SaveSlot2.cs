@@ -28,7 +28,7 @@ sealed class SaveSlot2
         for (int i = 0; i < count; i++)
         {
             string gamertag = reader.ReadString();
-            IsAchievementComplete(new SaveSlot(gamertag, reader.ReadInt32()));
+            Add(new SaveSlot(gamertag, reader.ReadInt32()));
         }
     }
 
@@ -43,7 +43,7 @@ sealed class SaveSlot2
         }
     }
 
-    public bool IsAchievementComplete(string gamertag)
+    public bool Contains(string gamertag)
     {
         return entries.Exists(entry => entry.GetGamertag() == gamertag);
     }
@@ -52,7 +52,7 @@ sealed class SaveSlot2
     /// Adds the entry, or replaces the gamertag's entry when it has more trophies. Returns whether
     /// the list changed.
     /// </summary>
-    public bool IsAchievementComplete(SaveSlot entry)
+    public bool Add(SaveSlot entry)
     {
         SaveSlot old = entries.Find(e => e.GetGamertag() == entry.GetGamertag());
         if (old != null)
@@ -83,22 +83,22 @@ sealed class SaveSlot2
         return true;
     }
 
-    public int PacketSize()
+    public int Count()
     {
         return entries.Count;
     }
 
-    public int PacketSize(SignedInGamer gamer)
+    public int Count(SignedInGamer gamer)
     {
         return GamerView(gamer).Count;
     }
 
-    public void AchievementAchieved(int page, SaveSlot[] names)
+    public void FillPage(int page, SaveSlot[] names)
     {
         FillPage(entries, page, names);
     }
 
-    public void AchievementAchieved(int page, SaveSlot[] names, SignedInGamer gamer)
+    public void FillPage(int page, SaveSlot[] names, SignedInGamer gamer)
     {
         FillPage(GamerView(gamer), page, names);
     }
@@ -107,12 +107,12 @@ sealed class SaveSlot2
     /// Fills the page holding the gamertag (the first page when it is not in the list) and returns
     /// its number.
     /// </summary>
-    public int AchievementsComplete(SaveSlot[] names, string gamertag)
+    public int FillPageHolding(SaveSlot[] names, string gamertag)
     {
         return FillPageHolding(entries, names, gamertag);
     }
 
-    public int AchievementsComplete(SaveSlot[] names, SignedInGamer gamer)
+    public int FillPageHolding(SaveSlot[] names, SignedInGamer gamer)
     {
         return FillPageHolding(GamerView(gamer), names, gamer.Gamertag);
     }
@@ -126,7 +126,7 @@ sealed class SaveSlot2
     /// Writes the entry at achievementIndex and returns the index to go on from, or -1 when the
     /// list has no entry left to send.
     /// </summary>
-    public int NoDataToSend(PacketWriter writer, int gamerIndex, int achievementIndex)
+    public int WriteEntry(PacketWriter writer, int gamerIndex, int achievementIndex)
     {
         if (achievementIndex >= entries.Count)
             return -1;
@@ -140,13 +140,13 @@ sealed class SaveSlot2
     }
 
     /// <summary>
-    /// Reads an entry sent by NoDataToSend (after its type and list index) and adds it. Returns
+    /// Reads an entry sent by WriteEntry (after its type and list index) and adds it. Returns
     /// whether the list changed.
     /// </summary>
     public bool HandlePacket(PacketReader reader)
     {
         string gamertag = reader.ReadString();
-        return IsAchievementComplete(new SaveSlot(gamertag, reader.ReadInt32()));
+        return Add(new SaveSlot(gamertag, reader.ReadInt32()));
     }
 
     private List<SaveSlot> GamerView(SignedInGamer gamer)

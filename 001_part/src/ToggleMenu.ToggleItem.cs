@@ -33,7 +33,7 @@ sealed partial class ToggleMenu
 		public override void Draw(RenderContext context, Vector2 position, bool isSelected, GameTime gameTime)
 		{
 			// The checkbox sits left of the label and fades with the screen.
-			MainGame.Instance.GetSpriteBatch().Draw(textures[Enabled ? 1 : 0], position + drinkardImagePosition, Color.White * (1f - context.GetTransitionPosition()));
+			MainGame.Instance.GetSpriteBatch().Draw(textures[Enabled ? 1 : 0], position + checkboxPosition, Color.White * (1f - context.GetTransitionPosition()));
 			base.Draw(context, position, isSelected, gameTime);
 		}
 	}

@@ -253,7 +253,7 @@ sealed partial class ToggleMenu : MenuScreen
 
 	private sealed partial class ToggleItem : MenuItem
 	{
-		static readonly Vector2 drinkardImagePosition = new Vector2(-29, 10);
+		static readonly Vector2 checkboxPosition = new Vector2(-29, 10);
 
 
 		public bool Enabled;
