@@ -20,7 +20,7 @@ sealed class PresenceTracker : DrawableGameComponent
 	TimeSpan premiumPromoTimeout = TimeSpan.FromSeconds(6.334576);
 	TimeSpan promoCheckTimer = TimeSpan.Zero;
 	bool[] pointPromoq = new bool[4];
-	int lastPointCheckMinute = -1;
+	int lastDayOfYear = -1;
 	bool checkOnlineHiscore = true;
 	
 	int statsCheckt = STATS_CHECK_LEN;
@@ -66,7 +66,7 @@ sealed class PresenceTracker : DrawableGameComponent
 	
 	internal static readonly string GamerFileFormat = StringLookup.Get(-245419713);
 	
-	static readonly SaveSlot[] uInt32 = new SaveSlot[1];
+	static readonly SaveSlot[] slotBuffer = new SaveSlot[1];
 	
 	static readonly Vector2 PROMO_FROM_CENTRED = new Vector2(1080, 750);
 	static readonly Vector2 PROMO_TO_CENTRED = new Vector2(1080, 582);
@@ -185,11 +185,11 @@ sealed class PresenceTracker : DrawableGameComponent
 		}
 	}
 
-	public void QueueScoreMessages(int score, int[] loothere)
+	public void QueueScoreMessages(int score, int[] playerScores)
 	{
-		int len = loothere.Length;
-		GPlayerScore(loothere);
-		GFScore(len);
+		int len = playerScores.Length;
+		QueuePlayerScoreMessages(playerScores);
+		QueueGroupMessages(len);
 
 		int[] thresh;
 		if(len <= 6)
@@ -283,7 +283,7 @@ sealed class PresenceTracker : DrawableGameComponent
 		additions.Add(new Message(sb.Append(StringLookup.Get(-245419077)).Append(30).ToString()));
 	}
 	
-	void GFScore(int count)
+	void QueueGroupMessages(int count)
 	{
 		if(count < 4)
 			return;
@@ -313,7 +313,7 @@ sealed class PresenceTracker : DrawableGameComponent
 		}
 	}
 	
-	void GPlayerScore(int[] times)
+	void QueuePlayerScoreMessages(int[] times)
 	{
 		List<ProgressRecord> pending = new List<ProgressRecord>(4);
 		foreach(SignedInGamer q in Gamer.SignedInGamers)
@@ -419,8 +419,8 @@ sealed class PresenceTracker : DrawableGameComponent
 		int hiscore = -1;
 		if(Store.HasValue(0, gamertag))
 		{
-			Store.FindIndex(0, uInt32, gamertag);
-			hiscore = uInt32[0].GetTrophies();
+			Store.FindIndex(0, slotBuffer, gamertag);
+			hiscore = slotBuffer[0].GetTrophies();
 		}
 		return hiscore;
 	}
@@ -447,7 +447,7 @@ sealed class PresenceTracker : DrawableGameComponent
 		}
 		
 		DateTime now = DateTime.Now.ToUniversalTime();
-		if(ProgressRecord.DayOfYearOf(now) != lastPointCheckMinute && lastPointCheckMinute >= 0)
+		if(ProgressRecord.DayOfYearOf(now) != lastDayOfYear && lastDayOfYear >= 0)
 		{
 			using(IsolatedStorageFile storage = MainGame.GetStorage())
 			foreach(SignedInGamer q in Gamer.SignedInGamers)
@@ -457,7 +457,7 @@ sealed class PresenceTracker : DrawableGameComponent
 			}
 		}
 		
-		lastPointCheckMinute = ProgressRecord.DayOfYearOf(now);
+		lastDayOfYear = ProgressRecord.DayOfYearOf(now);
 		
 		if(!gameTime.IsRunningSlowly || --statsCheckt < 0)
 		{
@@ -495,21 +495,21 @@ sealed class PresenceTracker : DrawableGameComponent
 			}
 		}
 		
-		bool co = false;
-		for(int i = 0; !co && i < Game.Components.Count; i++)
+		bool adShowing = false;
+		for(int i = 0; !adShowing && i < Game.Components.Count; i++)
 		{
 			if(Game.Components[i] is ComponentHost)
 			{
 				GameScreen[] stack = (Game.Components[i] as ComponentHost).GetComponents();
-				for(int j = 0; j < stack.Length && !co; j++)
+				for(int j = 0; j < stack.Length && !adShowing; j++)
 				{
 					if(stack[j] is ActiveScreen)
-						co = true;
+						adShowing = true;
 				}
 			}
 		}
 		
-		if(co)
+		if(adShowing)
 			promoCheckTimer -= gameTime.ElapsedGameTime;
 		else
 			promoCheckTimer = TimeSpan.FromSeconds(5);
